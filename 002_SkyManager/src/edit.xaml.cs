@@ -1,0 +1,311 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Imaging;
+using Microsoft.Phone.Controls;
+using Telerik.Windows.Controls.SlideView;
+using Telerik.Windows.Controls;
+using System.Threading;
+using Microsoft.Phone.Tasks;
+using Microsoft.Phone.Shell;
+using Microsoft.Xna.Framework.Media;
+using agent;
+
+
+namespace SkyManager
+{
+    public partial class PhotoEditPage : PhoneApplicationPage
+    {
+        string id;
+        string name;
+        string album;
+
+
+        cropper simbacrop;
+        int app_state = 0;
+
+        double offsetX;
+        double offsetY;
+
+        /// <summary>
+        /// Adds crop and save to the app bar in code; changeMode clears and rebuilds these same two
+        /// buttons when crop mode ends.
+        /// </summary>
+        public PhotoEditPage()
+        {
+            InitializeComponent();
+            this.Loaded += edit_Loaded;
+            
+            
+            
+            int askthat2Index = this.ApplicationBar.Buttons.Add(Resources["crop"] as ApplicationBarIconButton);
+
+            int saveIndex = this.ApplicationBar.Buttons.Add(Resources["save"] as ApplicationBarIconButton);
+            
+        }
+
+        /// <summary>
+        /// Also called directly by the reset menu item with null arguments, which reloads the photo
+        /// from its source and drops any crop.
+        /// </summary>
+        private void edit_Loaded(object sender, RoutedEventArgs e)
+        {
+                this.NavigationContext.QueryString.TryGetValue("id", out id);
+
+                if (id != null)
+                {
+                    // First throws if no photo has this id, so the id in the query string must
+                    // match an entry in App.PHOTOS.
+                    var a = App.PHOTOS.First(b => b.id == id);
+                    if (agent.App.uploadManager.fileStatus(a.name) == uploadManager.FILESTATUS.SAVED)
+                    {
+                        BitmapImage bi = new BitmapImage();
+                        
+                        using (var isf = IsolatedStorageFile.GetUserStoreForApplication())
+                        {
+                            // A photo already marked SAVED is read back from the copy under
+                            // /Shared/ShellContent rather than from its source URI.
+                            using (var imageFileStream = isf.OpenFile(@"/Shared/ShellContent/" + a.name, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                            { bi.SetSource(imageFileStream); }
+                            
+                        }
+                        
+
+                        photoViewer.Source = bi;
+
+                    }
+                    else
+                    {
+                        photoViewer.Source = new BitmapImage(a.full);
+
+                        // Name and album are set only on this branch, so for a SAVED photo they
+                        // stay null when save queues the file.
+                        name = App.PHOTOS.First(b => b.id == id).name;
+                        album = this.NavigationContext.QueryString["album"].ToString();
+                    }
+                }
+        }
+
+        private void btnCrop_Click(object sender, EventArgs e)
+        {
+            changeMode(true);
+        }
+
+        
+        /// <summary>
+        /// True enters crop mode (state 1), false returns to view mode (state 0); each path
+        /// rebuilds the app bar buttons from scratch.
+        /// </summary>
+        private void changeMode(bool newmode)
+        {
+            ApplicationBar.Buttons.Clear();
+            ApplicationBar.IsMenuEnabled = !newmode;
+
+            if (newmode)
+            {
+                app_state = 1;
+
+
+                var image = ElementTreeHelper.FindVisualDescendant<Image>(photoViewer, null);
+                var transform = image.RenderTransform;
+
+               
+
+                // The image is centred inside the viewer, so half the spare width and height is
+                // its offset from the viewer's top-left; updateImage subtracts these same offsets.
+                offsetX = (photoViewer.ActualWidth - image.ActualWidth) / 2;
+                offsetY = (photoViewer.ActualHeight - image.ActualHeight) / 2;
+
+                // A new cropper is made on each entry and removed on exit, so crop settings such
+                // as LockAspect start fresh every time.
+                simbacrop = new cropper();
+                simbacrop.Width = cropHostGrid.ActualWidth;
+                simbacrop.Height = cropHostGrid.ActualHeight;
+
+
+                // The cropper spans the whole host grid but is calibrated to the image's on-screen
+                // rectangle.
+                simbacrop.calibrate(offsetX, offsetY, image.ActualWidth,  image.ActualHeight);
+                cropHostGrid.Children.Add(simbacrop);
+
+                int appcrop_acceptIndex = this.ApplicationBar.Buttons.Add(Resources["accept"] as ApplicationBarIconButton);
+                int appcrop_cancelIndex = this.ApplicationBar.Buttons.Add(Resources["cancel"] as ApplicationBarIconButton);
+                (this.ApplicationBar.Buttons[1] as ApplicationBarIconButton).IconUri = new Uri(@"Images/appbar.unpinned.rest.png", UriKind.Relative);
+            }
+            else
+            {
+                app_state = 0;
+
+                cropHostGrid.Children.Remove(simbacrop);
+
+              
+
+                int askthat2Index = this.ApplicationBar.Buttons.Add(Resources["crop"] as ApplicationBarIconButton);
+                int application_saveIndex = this.ApplicationBar.Buttons.Add(Resources["save"] as ApplicationBarIconButton);
+            }
+        }
+
+
+        private void PhoneApplicationPage_BackKeyPress(object sender, CancelEventArgs e)
+        {
+            // In crop mode, back leaves crop mode instead of leaving the page.
+            if (app_state == 1)
+            {
+                changeMode(false);
+
+                e.Cancel = true;
+                return;
+            }
+            if (app_state == 2)
+            {
+                changeMode(false);
+
+                
+                e.Cancel = true;
+                return;
+            }
+        }
+
+        private void btnAccept_Click(object sender, EventArgs e)
+        {
+            if (app_state == 1)
+            {
+                // The message dims and disables the photo and hides the app bar until updateImage
+                // clears it with displayMessage(null).
+                displayMessage("updating image, don't do anything...");
+                changeMode(false);    
+
+                // The work item only posts back to the UI thread, because the crop reads
+                // visual-tree sizes and bitmaps that belong to that thread.
+                ThreadPool.QueueUserWorkItem(updateImage);
+            }
+        }
+
+        private void btnSave_Click(object sender, EventArgs e)
+        {
+            // The second button (save) stays disabled after queuing until a crop completes and
+            // enables it again.
+            int lol = agent.App.uploadManager.addFile(new WriteableBitmap(photoViewer.Source as BitmapSource), name, album, "", "100", "", true);
+            (ApplicationBar.Buttons[1] as ApplicationBarIconButton).IsEnabled = false ;
+
+
+
+            progressGrid.Visibility = System.Windows.Visibility.Visible;
+            
+        }
+
+        private void btnLater_Tap(object sender, System.Windows.Input.GestureEventArgs e)
+        {
+            this.NavigationService.GoBack();
+        }
+
+
+
+        /// <summary>
+        /// Null restores the normal view; any other text shows over a faded photo that ignores
+        /// taps, with the app bar hidden.
+        /// </summary>
+        private void displayMessage(string text)
+        {
+            // clear
+            if (text == null)
+            {
+                overlayGrid.Opacity = 1;
+                overlayGrid.IsHitTestVisible = true;
+
+                ApplicationBar.IsVisible = true;
+
+                statusText.Text = String.Empty;    
+                return;
+            }
+
+            statusText.Text = text;
+            overlayGrid.Opacity = 0.4;
+            overlayGrid.IsHitTestVisible = false;
+
+            ApplicationBar.IsVisible = false;
+        }
+
+        private void btnUploadNow_Tap(object sender, System.Windows.Input.GestureEventArgs e)
+        {
+            progressGrid.Visibility = System.Windows.Visibility.Collapsed;
+            NavigationService.Navigate(new Uri("/uploads.xaml", UriKind.Relative));
+        }
+
+        private void btnReset_Click(object sender, EventArgs e)
+        {
+            edit_Loaded(null, null);
+        }
+
+        private void btnProp_Click(object sender, EventArgs e)
+        {
+            simbacrop.LockAspect = !simbacrop.LockAspect;
+            (this.ApplicationBar.Buttons[1] as ApplicationBarIconButton).IconUri = new Uri(@"Images/appbar.unpinned.rest" + (simbacrop.LockAspect ? ".resized" : "" ) + ".png", UriKind.Relative);    
+        }
+
+        
+        void updateImage(Object stateInfo)
+        {
+                Dispatcher.BeginInvoke(() =>
+                    {
+
+                        var image = ElementTreeHelper.FindVisualDescendant<Image>(photoViewer, null);
+
+
+                        CompositeTransform tr = (image.RenderTransform as CompositeTransform);
+
+                        // Screen pixels per source pixel: the image's layout width over its pixel
+                        // width, times the pan-and-zoom scale. For example, 480 wide showing 1920
+                        // pixels at ScaleX 2 gives 0.5.
+                        double l = (image.ActualWidth / (photoViewer.Source as BitmapSource).PixelWidth) * tr.ScaleX;
+
+
+                        // The crop rectangle is in host-grid coordinates. The image offset is
+                        // removed, the result is divided by the scale to get source pixels, and
+                        // then the pan translation is subtracted.
+                        double x = ((simbacrop.CropRect.Left - offsetX) / l) - tr.TranslateX;
+                        double y = ((simbacrop.CropRect.Top - offsetY) / l) - tr.TranslateY;
+
+
+                        double width = simbacrop.CropRect.Width / l;
+                        double height = simbacrop.CropRect.Height / l;
+
+
+                        WriteableBitmap editorimage = new WriteableBitmap(photoViewer.Source as BitmapSource);
+                        editorimage  = editorimage.Crop(new Rect(x, y, width, height));
+
+
+                         MemoryStream stream = new MemoryStream();
+                         // Encodes at the cropped size with JPEG quality 0. The stream is rewound
+                         // so that SetSource reads it from the start.
+                         editorimage.SaveJpeg(stream, (int)width, (int)height, 0, -1);  
+                         stream.Seek(0, SeekOrigin.Begin);
+                         BitmapImage andozei = new BitmapImage();
+                         andozei.SetSource(stream);
+
+
+                        
+
+                        photoViewer.Source = andozei;
+                        // The new bitmap is the cropped region, so the zoom is reset to show it at
+                        // its base size.
+                        tr.ScaleX = 1;
+                        tr.ScaleY = 1;
+
+
+                        (ApplicationBar.Buttons[1] as ApplicationBarIconButton).IsEnabled = true;
+                        displayMessage(null);
+                    });
+
+        }
+    }
+}
