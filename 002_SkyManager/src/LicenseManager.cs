@@ -127,6 +127,35 @@ namespace SkyManager
         }
 
 
+        /// <summary>
+        /// The activation record kept in isolated storage; fd[2] is the licence state, 2 once the
+        /// licence server has registered a purchase.
+        /// </summary>
+        public static int[] fd = readFile();
+
+        private static int[] readFile()
+        {
+            using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                if (!store.FileExists("fd.dat")) return new int[3];
+                using (var reader = new System.IO.StreamReader(store.OpenFile("fd.dat", System.IO.FileMode.Open, System.IO.FileAccess.Read)))
+                    return reader.ReadToEnd().Split(',').Select(int.Parse).ToArray();
+            }
+        }
+
+        public static void updateFile(int[] data)
+        {
+            using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+            using (var writer = new System.IO.StreamWriter(store.CreateFile("fd.dat")))
+                writer.Write(string.Join(",", data));
+        }
+
+        public static void activateNotify(int state)
+        {
+            if (state == 2)
+                System.Windows.MessageBox.Show("Thank you! Your purchase is registered.", appname, System.Windows.MessageBoxButton.OK);
+        }
+
         public static string Encrypt(string strToEncrypt)
         {
             System.Text.UTF8Encoding ByteConverter = new System.Text.UTF8Encoding();

@@ -79,64 +79,14 @@ namespace SkyManager
             {
 
 
-                string strText = f.Result;
-                System.Xml.Linq.XElement xml = System.Xml.Linq.XElement.Parse(strText);
-
-                foreach (var shp in xml.Elements())
+                foreach (string val in f.Result)
                 {
+                    string[] values = val.Split(',');
                     app id = new app();
-                    id.id = shp.Element("appid").Value;
-
-	    id.name=shp.Element("appname").Value;
-		id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+shp.Element("shortname").Value;
-	 switch(App.currLangCode)
-                        {
-                            case "kr":
-                                id.name=shp.Element("appname2").Value;
-				id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+shp.Element("shortname2").Value;
-                                break;
-                            case "uk":
-                                id.name=shp.Element("appname3").Value;
-				id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+shp.Element("shortname3").Value;
-                                break;
-                            case "fr":
-                                id.name=shp.Element("appname4").Value;
-				id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+shp.Element("shortname4").Value;
-                                break;
-                            case "co":
-                                id.name=shp.Element("appname5").Value;
-				id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+shp.Element("shortname5").Value;
-                                break;
-                            case "pr":
-                                id.name=shp.Element("appname9").Value;
-				id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+shp.Element("shortname9").Value;
-                                break;
-                            case "tw":
-                                id.name=shp.Element("appname10").Value;
-				id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+shp.Element("shortname10").Value;
-                                break;
-				case "jp":
-                                id.name=shp.Element("appname6").Value;
-				id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+shp.Element("shortname6").Value;
-                                break;
-				case "pt":
-                                id.name=shp.Element("appname7").Value;
-				id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+shp.Element("shortname7").Value;
-                                break;
-				case "bp":
-                                id.name=shp.Element("appname8").Value;
-				id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+shp.Element("shortname8").Value;
-                                break;
-				case "qc":
-                                id.name=shp.Element("appname11").Value;
-				id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+shp.Element("shortname11").Value;
-                                break;
-                            
-                            default:
-                                break;
-                        }
-
-                    id.img = new Uri(shp.Element("imagepath").Value, UriKind.RelativeOrAbsolute);
+                    id.id = values[1];
+                    id.name = values[0];
+		id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+values[2];
+                    id.img = new Uri("https://apps.example/" + values[2] + "?r=", UriKind.Absolute);
                     queryResult.Add(id);
                 }
 		
@@ -254,12 +204,7 @@ namespace SkyManager
                 {
 
                     
-			string strText = y.Result;
-                System.Xml.Linq.XElement xml = System.Xml.Linq.XElement.Parse(strText);
-                string check = "0";
-
-                check = xml.Element("licence").Value;
-                    if (check == "Successful")
+                    if (y.Result)
                     {
 
                   LicenseManager.fd[2]=2;

@@ -13,6 +13,7 @@ using Microsoft.Phone.Tasks;
 using Microsoft.Xna.Framework.Media;
 using Live_BG;
 using System.Linq;
+using SkyManager.locals;
 
 namespace SkyManager
 {
@@ -163,7 +164,7 @@ namespace SkyManager
         {
             SystemTray.IsVisible = true;
             SystemTray.ProgressIndicator = new ProgressIndicator();
-            SystemTray.ProgressIndicator.Text = agent.App.loc.App.downloadHead;
+            SystemTray.ProgressIndicator.Text = AppResources.downloadHead;
             SystemTray.ProgressIndicator.IsVisible = true;
             SystemTray.ProgressIndicator.IsIndeterminate = true;
 
@@ -205,7 +206,7 @@ namespace SkyManager
                 else
                 {
                     SystemTray.IsVisible = false;
-                    MessageBox.Show(agent.App.loc.App.downloadFail);
+                    MessageBox.Show(AppResources.downloadFail);
                 }
                 });
             });

@@ -117,13 +117,13 @@ namespace SkyManager
 					{
 						ThreadPool.QueueUserWorkItem(delegate(object p)
 							{
-								int queued = App.uploadManager.addFile(_picture.GetImage(), _picture.Name, App.currentSDfolderId, "", App.currentSDfolder, "", _picture.Width, _picture.Height);
+								int queued = agent.App.uploadManager.addFile(_picture.GetImage(), _picture.Name, App.currentSDfolderId, "", App.currentSDfolder, "", _picture.Width, _picture.Height);
 							}
 						);
 					}
 					else
 					{
-						int status = App.uploadManager.removeFile(_picture.Name);
+						int status = agent.App.uploadManager.removeFile(_picture.Name);
 						_isLocal = false;
 					}
 				}
@@ -163,13 +163,13 @@ namespace SkyManager
 				{
 					BitmapImage bi = new BitmapImage();
 
-					// A photo marked local is read from the SharedImages copy in isolated storage,
+					// A photo marked local is read from the upload queue's copy in isolated storage,
 					// where a cropped version may live, instead of from the media library.
 					if (_isLocal)
 					{
 						using (IsolatedStorageFile SD = IsolatedStorageFile.GetUserStoreForApplication())
 						{
-							using (IsolatedStorageFileStream src = SD.OpenFile(@"SharedImages\" + _picture.Name, FileMode.Open, FileAccess.Read))
+							using (IsolatedStorageFileStream src = SD.OpenFile(agent.uploadManager.FOLDER + _picture.Name, FileMode.Open, FileAccess.Read))
 							{
 								try
 								{
@@ -211,7 +211,7 @@ namespace SkyManager
 		        if (uploadCheckBox.IsChecked.Value && bState == 2)
 		        {
 		            ImageWrapper pi = slideView.SelectedItem as ImageWrapper;
-		            App.uploadManager.editFile(pi.name, App.currentSDfolderId, App.currentSDfolder, "", "");
+		            agent.App.uploadManager.editFile(pi.name, App.currentSDfolderId, App.currentSDfolder, "", "");
 		        }
 		    }
 		    else
@@ -233,8 +233,8 @@ namespace SkyManager
                     // shown in the slide view.
                     bState = 0; //режим одиночной загрузки
 					//Установка начальных значений параметрам бэкапа
-                    App.currentSDfolderId = App.settings.getSetting("sdFolderId", App.settings.getSetting("deviceId", ""));
-                    App.currentSDfolder = App.settings.getSetting("sdFolder", "Фотографии");
+                    App.currentSDfolderId = agent.App.settings.getSetting("sdFolderId", agent.App.settings.getSetting("deviceId", ""));
+                    App.currentSDfolder = agent.App.settings.getSetting("sdFolder", "Фотографии");
                     folderButton.Content = "в папку: " + App.currentSDfolder;
                     SetSelectMode(true);
                     statusText.Visibility = Visibility.Collapsed;
@@ -263,7 +263,7 @@ namespace SkyManager
             if (pip == null || bState == 0)  //Список выбранных фотографий пуст
             {
                 pip = new List<ImageWrapper>();
-				string preferedAlbum = App.settings.getSetting("photoAlbum", "Camera Roll"); //ищем название альбома
+				string preferedAlbum = agent.App.settings.getSetting("photoAlbum", "Camera Roll"); //ищем название альбома
 				PictureAlbum PhoneCameraAlbum = _library.RootPictureAlbum.Albums.FirstOrDefault(album => album.Name == preferedAlbum);
 				if (PhoneCameraAlbum == null)
 				{
@@ -276,7 +276,7 @@ namespace SkyManager
 				{
 					foreach(Picture picture in PhoneCameraAlbum.Pictures)
 					{
-						int state = App.uploadManager.fileStatus(picture.Name);
+						int state = agent.App.uploadManager.fileStatus(picture.Name);
 						// fileStatus 0 means queued and starts checked; 1 hides the check box; any
 						// value above -1 marks the photo as having a local copy.
 						pip.Add(new ImageWrapper(picture, state == 0, state > -1) {checkVis=state == 1 ? "Collapsed":"Visible"});
@@ -304,7 +304,7 @@ namespace SkyManager
 					groupJumpList.EmptyContent = "Папка с альбомами пуста или отсутствует. Пока для загрузки можно использовать форму, которая открывается нажатием кнопки Диспетчер закачек.";
 					MessageBoxResult m = MessageBox.Show("Невозможно найти ни одного альбома. Возможно этот телефон не поддерживает загрузку фотографий или вы не разрешили SkyManger'у доступ к файлам or phone camera roll is empty.");
 				}
-				statusText.Text = "загружается: " + App.uploadManager.count + " (" + Math.Round((App.uploadManager.bytes / 1048576.0), 2) + "Mb)"; //Показываем в интрефейсе сколько фоток в очереди на закачку
+				statusText.Text = "загружается: " + agent.App.uploadManager.count + " (" + Math.Round((agent.App.uploadManager.bytes / 1048576.0), 2) + "Mb)"; //Показываем в интрефейсе сколько фоток в очереди на закачку
             }
             bState = slideVis ? 1 : 2; //Запоминаем в каком режиме работаем, Одиночный просмотр или просмотр альбома
             actionGrid.Visibility = slideVis ? Visibility.Collapsed : Visibility.Visible;
@@ -360,7 +360,7 @@ namespace SkyManager
             ImageWrapper piNow = slideView.SelectedItem as ImageWrapper;
             if (piNow == null)
                 return;
-            int piStatus = App.uploadManager.fileStatus(piNow.name);
+            int piStatus = agent.App.uploadManager.fileStatus(piNow.name);
             // Status 1 shows the overlay and hides the queue controls for that photo.
             if (piStatus == 1)
             {
@@ -469,14 +469,14 @@ namespace SkyManager
             if (jpeg == null)
             {
                 ImageWrapper pi = slideView.SelectedItem as ImageWrapper;
-                App.uploadManager.addFile(pi.STREAM, pip[0].name, App.currentSDfolderId, "", App.currentSDfolder, "", pi.Width, pi.Height);
+                agent.App.uploadManager.addFile(pi.STREAM, pip[0].name, App.currentSDfolderId, "", App.currentSDfolder, "", pi.Width, pi.Height);
             }
             else
             {
                 // The crop stream was already read to build the preview, so it is rewound before
                 // decoding again.
                 jpeg.Seek(0, SeekOrigin.Begin);
-                int queued = App.uploadManager.addFile(Microsoft.Phone.PictureDecoder.DecodeJpeg(jpeg), pip[0].name, App.currentSDfolderId, "", App.currentSDfolder, "", false);
+                int queued = agent.App.uploadManager.addFile(Microsoft.Phone.PictureDecoder.DecodeJpeg(jpeg), pip[0].name, App.currentSDfolderId, "", App.currentSDfolder, "", false);
             }
         }
         private void btnUploadNow_Click(object sender, EventArgs e)
@@ -506,8 +506,8 @@ namespace SkyManager
         {
             ImageWrapper piCur = slideView.SelectedItem as ImageWrapper;
             string s = "";
-			if (App.uploadManager.LOG.ContainsKey(piCur.name))
-				s = App.uploadManager.LOG[piCur.name].SDname;
+			if (agent.App.uploadManager.LOG.ContainsKey(piCur.name))
+				s = agent.App.uploadManager.LOG[piCur.name].SDname;
             if (s.Length == 0) { s = App.currentSDfolder; }
             folderButton.Content = "в папку: " + s;
             SetSelectMode(true);
@@ -586,12 +586,12 @@ namespace SkyManager
             ImageWrapper pi = slideView.SelectedItem as ImageWrapper;
             if (this.uploadCheckBox.IsChecked.Value)
             {
-               statusText.Text = "загружается: " + App.uploadManager.addFile(new WriteableBitmap(pi.image as BitmapSource), pi.name, App.currentSDfolderId, "", App.currentSDfolder, "", false) + " (" + Math.Round((App.uploadManager.bytes / 1048576.0), 2) + "Mb)";
+               statusText.Text = "загружается: " + agent.App.uploadManager.addFile(new WriteableBitmap(pi.image as BitmapSource), pi.name, App.currentSDfolderId, "", App.currentSDfolder, "", false) + " (" + Math.Round((agent.App.uploadManager.bytes / 1048576.0), 2) + "Mb)";
                 pi.select();
             }
             else
             {
-              statusText.Text = "загружается: " + App.uploadManager.removeFile(pi.name) + " (" + Math.Round((App.uploadManager.bytes / 1048576.0), 2) + "Mb)";
+              statusText.Text = "загружается: " + agent.App.uploadManager.removeFile(pi.name) + " (" + Math.Round((agent.App.uploadManager.bytes / 1048576.0), 2) + "Mb)";
                 pi.unselect();
             }
         }
@@ -618,7 +618,7 @@ namespace SkyManager
 		}
 		void BulkTap()
 		{
-			statusText.Text = "загружается: " + App.uploadManager.count + " (" + Math.Round((App.uploadManager.bytes / 1048576.0), 2) + "Mb)";
+			statusText.Text = "загружается: " + agent.App.uploadManager.count + " (" + Math.Round((agent.App.uploadManager.bytes / 1048576.0), 2) + "Mb)";
 		}
 		void abortCrop(object p)
 		{
@@ -660,17 +660,17 @@ namespace SkyManager
                 string folder = App.currentSDfolder;
 				// A photo already in the upload log keeps its own target folder instead of the
 				// current one.
-				if (App.uploadManager.LOG.ContainsKey(pi.name))
+				if (agent.App.uploadManager.LOG.ContainsKey(pi.name))
 				{
-					folderId = App.uploadManager.LOG[pi.name].SDpath;
-                	folder = App.uploadManager.LOG[pi.name].SDname;
+					folderId = agent.App.uploadManager.LOG[pi.name].SDpath;
+                	folder = agent.App.uploadManager.LOG[pi.name].SDname;
 				}
                 pi.select();
                 // Marks the photo so later reloads read the stored copy rather than the library
                 // original.
                 pi.isLocal = true;
                 uploadCheckBox.IsChecked = true;
-                statusText.Text = "загружается: " + App.uploadManager.addFile(ol, pi.name, folderId, "", folder, "", false) + " (" + Math.Round((App.uploadManager.bytes / 1048576.0), 2) + "Mb)";
+                statusText.Text = "загружается: " + agent.App.uploadManager.addFile(ol, pi.name, folderId, "", folder, "", false) + " (" + Math.Round((agent.App.uploadManager.bytes / 1048576.0), 2) + "Mb)";
             }
             ProgressLog(null);
         }

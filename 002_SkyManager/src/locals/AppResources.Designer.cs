@@ -214,5 +214,29 @@ namespace SkyManager.locals {
                 return ResourceManager.GetString("trynow", resourceCulture);
             }
         }
+        
+        public static string headDelFile {
+            get {
+                return ResourceManager.GetString("headDelFile", resourceCulture);
+            }
+        }
+        
+        public static string MsgDelete {
+            get {
+                return ResourceManager.GetString("MsgDelete", resourceCulture);
+            }
+        }
+        
+        public static string downloadHead {
+            get {
+                return ResourceManager.GetString("downloadHead", resourceCulture);
+            }
+        }
+        
+        public static string downloadFail {
+            get {
+                return ResourceManager.GetString("downloadFail", resourceCulture);
+            }
+        }
     }
 }

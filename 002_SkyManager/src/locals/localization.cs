@@ -1,4 +1,3 @@
-using SkyManager.i18nContent;
 using SkyManager.locals;
 
 
