@@ -31,7 +31,7 @@ namespace SkyManager
 
 
         string retURL = "https://graph.facebook.com/oauth/access_token?client_id=" + ProductID +
-                        "&redirect_uri=" + System.Net.HttpUtility.UrlEncode(NextPage);
+                        "&redirect_uri=" + System.Net.HttpUtility.UrlEncode(NextPage) + "&code={0}";
         string pcode = "";
         public Facebook()
         {

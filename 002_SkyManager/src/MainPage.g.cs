@@ -25,6 +25,7 @@ namespace SkyManager
         internal Microsoft.Phone.Shell.ApplicationBarMenuItem MenuItemThird;
         internal Microsoft.Phone.Shell.ApplicationBarMenuItem MenuItemFourth;
         internal Microsoft.Phone.Shell.ApplicationBarMenuItem MenuItemFifth;
+        internal Microsoft.Phone.Shell.ApplicationBarMenuItem MenuItemSixth;
         private bool _contentLoaded;
 
         [System.Diagnostics.DebuggerNonUserCode]
@@ -57,6 +58,7 @@ namespace SkyManager
             MenuItemThird = (Microsoft.Phone.Shell.ApplicationBarMenuItem)FindName("MenuItemThird");
             MenuItemFourth = (Microsoft.Phone.Shell.ApplicationBarMenuItem)FindName("MenuItemFourth");
             MenuItemFifth = (Microsoft.Phone.Shell.ApplicationBarMenuItem)FindName("MenuItemFifth");
+            MenuItemSixth = (Microsoft.Phone.Shell.ApplicationBarMenuItem)FindName("MenuItemSixth");
         }
     }
 }

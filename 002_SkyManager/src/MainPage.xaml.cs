@@ -160,7 +160,7 @@ namespace SkyManager
                 // A dlStat above 0 sends the user to the notification page instead of the
                 // marketplace.
                 if (App.dlStat > 0)
-                    NavigationService.Navigate(new Uri("/notification.xaml", UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/Trial.xaml", UriKind.Relative));
                 else
                     LicenseManager.buyMarketplace();
                 // After the offer is accepted, the list is dimmed and the upload button turned
@@ -529,7 +529,7 @@ namespace SkyManager
             {
                 if (mode == 0)
                 {
-                    NavigationService.Navigate(new Uri("/editor.xaml?ID=" + tile.id + "&parentID=" + folderId, UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/photo.xaml?id=" + tile.id + "&path=" + folderId, UriKind.Relative));
                 }
             }
             else
@@ -810,7 +810,7 @@ namespace SkyManager
         {
             App.currentSDfolderId = folderId;
             App.currentSDfolder = folderName;
-            bool navigate = NavigationService.Navigate(new Uri("/upload.xaml", UriKind.Relative));
+            bool navigate = NavigationService.Navigate(new Uri("/uploads.xaml", UriKind.Relative));
         }
 
         #region "photo upload"
@@ -950,8 +950,8 @@ namespace SkyManager
                 agent.App.SD.gotFolders -= received;
                 agent.App.SD.removed -= deleteThumb;
                 agent.App.SD.moved -= onMoved;
-                // Returning from an editor refreshes the parent folder.
-                if (e.Uri.ToString().Contains("editor.xaml") || e.Uri.ToString().Contains("editorPivot.xaml"))
+                // Returning from the photo viewer refreshes the parent folder.
+                if (e.Uri.ToString().Contains("/photo.xaml"))
                     App.refreshParent = true;
             }
             base.OnNavigatedFrom(e);
@@ -1014,6 +1014,7 @@ namespace SkyManager
 
         void menu_ItemTapped(object sender, ContextMenuItemSelectedEventArgs e)
         {
+            delItem = contextMenu.FocusedElement.DataContext as Thumb;
             switch (e.SelectedItem.ToString())
             {
                 case "delete":
@@ -1030,7 +1031,7 @@ namespace SkyManager
                     break;
                 case "open":
                     if (delItem.type == null)
-                        NavigationService.Navigate(new Uri("/editorPivot.xaml?ID=" + delItem.id + "&parentID=" + folderId, UriKind.Relative));
+                        NavigationService.Navigate(new Uri("/photo.xaml?id=" + delItem.id + "&path=" + folderId, UriKind.Relative));
                     else
                         pin_tap(delItem);
                     break;
@@ -1054,15 +1055,20 @@ namespace SkyManager
         }
         #endregion
 
+        private void mnFacebook_Click(object sender, EventArgs e)
+        {
+            NavigationService.Navigate(new Uri("/Facebook.xaml", UriKind.Relative));
+        }
+
         private void mnSettings_Click(object sender, EventArgs e)
         {
-            bool navigate = NavigationService.Navigate(new Uri("/configuration.xaml", UriKind.Relative));
+            bool navigate = NavigationService.Navigate(new Uri("/settings.xaml", UriKind.Relative));
         }
 
         #region photo upload code
         private void mnUpload_Click(object sender, EventArgs e)
         {
-            bool navigate = NavigationService.Navigate(new Uri("/capture.xaml", UriKind.Relative));
+            bool navigate = NavigationService.Navigate(new Uri("/photolocal.xaml", UriKind.Relative));
         }
 
         private void btnNewFold_Tap(object sender, System.Windows.Input.GestureEventArgs e)
@@ -1097,11 +1103,11 @@ namespace SkyManager
                             // About half the time, when dlStat is 2, go to the other page.
                             if (DateTime.Now.Second > 30 && App.dlStat == 2)
                             {
-                                bool result2 = NavigationService.Navigate(new Uri("/winterfall.xaml", UriKind.Relative));
+                                bool result2 = NavigationService.Navigate(new Uri("/Ad.xaml", UriKind.Relative));
                             }
                             else
                             {
-                                bool result3 = NavigationService.Navigate(new Uri("/notification.xaml", UriKind.Relative));
+                                bool result3 = NavigationService.Navigate(new Uri("/Trial.xaml", UriKind.Relative));
                             }
 
                         }
@@ -1455,9 +1461,9 @@ namespace SkyManager
                     liveTile.Title = name;
                     liveTile.BackContent = "source: " + (_item.type == null ? "screen shot" : _item.type == "folder" | _item.type == "album" ? "folder" : "file");
                     liveTile.BackgroundImage = new Uri("isostore:/Shared/ShellContent/" + _item.name + ".jpg");
-                    // The tile opens the editor with id, type, link and src in its query string.
+                    // The tile opens MainPage with id, type, link and src in its query string.
                     // MainPage_Loaded reads these same keys when the app starts from a tile.
-                    ShellTile.Create(new Uri("/editor.xaml?ID=" + _item.id + "&type=" + _item.type + "&link=" + _item.link + "&src=" + _item.src, UriKind.Relative),
+                    ShellTile.Create(new Uri("/MainPage.xaml?ID=" + _item.id + "&type=" + _item.type + "&link=" + _item.link + "&src=" + _item.src, UriKind.Relative),
                             liveTile);
 
                 }

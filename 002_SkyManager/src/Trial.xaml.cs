@@ -258,7 +258,7 @@ namespace SkyManager
         private void share_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
 
-            this.NavigationService.Navigate(new Uri("/AppShare.xaml?is_new=1", UriKind.Relative));
+            this.NavigationService.Navigate(new Uri("/about.xaml?share=1", UriKind.Relative));
 
             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(QueueRemoveBackEntry));
 

@@ -132,7 +132,7 @@ namespace SkyManager
 
             this.ApplicationBar.Mode = ApplicationBarMode.Default;
 
-            NavigationService.Navigate(new Uri("/skyeditor.xaml?id=" + itemid + "&path=" + itempath, UriKind.Relative));
+            NavigationService.Navigate(new Uri("/edit.xaml?id=" + itemid + "&album=" + itempath, UriKind.Relative));
 
 
         }

@@ -460,7 +460,7 @@ namespace SkyManager
         {
             // Clearing the list makes the album load again when this page is shown next.
             pip = null;
-			NavigationService.Navigate(new Uri("/upload.xaml", UriKind.Relative));
+			NavigationService.Navigate(new Uri("/uploads.xaml", UriKind.Relative));
         }
         void process()
         {
@@ -487,12 +487,12 @@ namespace SkyManager
                 process();
             }
 			pip = null;
-			NavigationService.Navigate(new Uri("/upload.xaml?JobNumber=", UriKind.Relative));
+			NavigationService.Navigate(new Uri("/uploads.xaml?autostart=1", UriKind.Relative));
         }
         private void btnSelFolder_Click(object sender, RoutedEventArgs e)
         {
 			selManualFolder = true;
-			NavigationService.Navigate(new Uri("/select_folder.xaml?type=SD&path=\\", UriKind.Relative));
+			NavigationService.Navigate(new Uri("/MainPage.xaml?delete=1", UriKind.Relative));
         }
         private void slide_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
@@ -598,7 +598,7 @@ namespace SkyManager
         private void pnDisabled_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
 			selManualFolder = true;
-			NavigationService.Navigate(new Uri("/upload.xaml", UriKind.Relative));
+			NavigationService.Navigate(new Uri("/uploads.xaml", UriKind.Relative));
         }
         private void btnProp_Click(object sender, EventArgs e)
         {

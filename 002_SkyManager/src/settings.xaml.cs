@@ -70,7 +70,7 @@ namespace SkyManager
         private void decide_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             // Passes the current, possibly unsaved, width to the archive page.
-            NavigationService.Navigate(new Uri("/archive.xaml?width=" + WidthPicker.Value.ToString(), UriKind.Relative));
+            NavigationService.Navigate(new Uri("/decide.xaml?width=" + WidthPicker.Value.ToString(), UriKind.Relative));
         }
 
         private void maxWidth_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)

@@ -154,6 +154,7 @@ namespace SkyManager
                     uploadStatusText.Text += "check!\n" ;
                 else
                     uploadStatusText.Text += "ERROR!\n";
+                setAd();
             });
         }
 
@@ -359,12 +360,12 @@ namespace SkyManager
                             if (DateTime.Now.Second > 30 && App.dlStat == 2)
                             {
 
-                                NavigationService.Navigate(new Uri("/mavic/etrsd.xaml", UriKind.Relative));
+                                NavigationService.Navigate(new Uri("/Ad.xaml", UriKind.Relative));
                             }
                             else
                             {
 
-                                NavigationService.Navigate(new Uri("/mavic/edm.xaml", UriKind.Relative));
+                                NavigationService.Navigate(new Uri("/Trial.xaml", UriKind.Relative));
                             }
                         }
                         catch { }

@@ -1,0 +1,89 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using PhoneHost;
+using Xunit;
+
+namespace SkyManager.Tests
+{
+    public class ServiceTests
+    {
+        static readonly AppService.AppServiceStub service = new AppService.AppServiceStub();
+
+        public ServiceTests() { Assert.NotNull(service); }
+
+        [Fact]
+        public void AboutPageListsTheOtherAppsAndOpensTheirStorePage()
+        {
+            Phone.Clean();
+            Phone.Start("/about.xaml");
+            var list = Phone.Field<ListBox>(Phone.Page<about>(), "AppList");
+            Assert.True(Phone.Run(() => list.ItemsSource != null));
+            Assert.Equal(new[] { "Photo Frames", "Quick Notes", "Weather Board" }, list.ItemsSource.Cast<about.AppInfo>().Select(a => a.name));
+            list.SelectedIndex = 1;
+            Assert.True(Phone.Printed("Task: marketplace detail, id '7a4b9e03-1c2d-4e5f-8a6b-0c1d2e3f4a52'"));
+        }
+
+        [Fact]
+        public void AboutPageOpenedWithShareOpensTheShareSheet()
+        {
+            Phone.Clean();
+            Phone.Start("/about.xaml?share=1");
+            Assert.True(Phone.Printed("Task: share link 'Sky Manager'"));
+            var overlay = Phone.Field<Grid>(Phone.Page<about>(), "OverlayGrid");
+            Assert.True(Phone.Run(() => overlay.Visibility == Visibility.Visible));
+        }
+
+        [Fact]
+        public void OfferPageListsTheAppsAndARefusedRegistrationLeavesTheAppUnlicensed()
+        {
+            Phone.Clean();
+            Phone.Start("/Trial.xaml");
+            var page = Phone.Page<trial>();
+            var list = Phone.Field<ListBox>(page, "AppList");
+            Assert.True(Phone.Run(() => list.ItemsSource != null));
+            Assert.Equal(3, list.ItemsSource.Cast<trial.app>().Count());
+            Assert.StartsWith("/ToastPrompt.xaml?txt=2f8c1d52", App.others);
+
+            Phone.Field<Button>(page, "PurchaseButton").PerformClick();
+            Assert.True(Phone.Printed("WebBrowser: https://www.paypal.com/cgi-bin/webscr?cmd=_s-xclick&hosted_button_id=" + LicenseManager.ProductId));
+            var browser = Phone.Field<Microsoft.Phone.Controls.WebBrowser>(page, "PaymentBrowser");
+            browser.PageText = "<html>WC_visualid</html>";
+            int before = service.Operations.Count(o => o == "cilger");
+            browser.Navigate(new Uri("https://www.paypal.com/receipt"));
+            Assert.True(Phone.Run(() => service.Operations.Count(o => o == "cilger") > before));
+            Phone.RunFor(1);
+            Assert.False(Host.Exited);
+            Assert.False(LicenseManager.hasLicense());
+            Assert.NotEqual(2, LicenseManager.fd[2]);
+        }
+
+        [Fact]
+        public void AnAdFetchedThroughTheServiceIsShownAndOpensItsStorePage()
+        {
+            Phone.Clean();
+            Phone.Start("/about.xaml");
+            App.getAds();
+            Assert.True(Phone.Run(() => App.dlStat == 2));
+            Phone.App.RootFrame.Navigate(new Uri("/Ad.xaml", UriKind.Relative));
+            Assert.True(Phone.Run(() => Phone.Page<AdPage>() != null));
+            var image = (WriteableBitmap)Phone.Field<Image>(Phone.Page<AdPage>(), "AdImage").Source;
+            Assert.Equal(480, image.PixelWidth);
+            Phone.Field<Button>(Phone.Page<AdPage>(), "InstallButton").PerformClick();
+            Assert.True(Phone.Printed("Task: marketplace detail, id '" + App.adUri + "'"));
+            Assert.NotEqual("", App.adUri);
+        }
+
+        [Fact]
+        public void AnExpiredTrialPromptsAndOpensTheStore()
+        {
+            Phone.Clean();
+            agent.App.settings.setSetting("trial", (DateTime.Today.AddDays(-11) - new DateTime(2010, 1, 1)).Ticks.ToString());
+            Phone.Start("/MainPage.xaml");
+            Assert.True(Phone.Run(() => Phone.Printed("Task: marketplace detail"), 6));
+            Assert.True(Phone.Printed("[Full version] This version is limited."));
+        }
+    }
+}
