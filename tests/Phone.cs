@@ -33,6 +33,7 @@ namespace SkyManager.Tests
             agent.App.uploadManager = new agent.uploadManager();
             SkyManager.App.PHOTOS.Clear();
             SkyManager.App.dlStat = 0;
+            SkyManager.App.refreshParent = false;
         }
 
         public static void Start(string uri)
@@ -47,7 +48,9 @@ namespace SkyManager.Tests
         /// <summary>Runs the UI thread until done() holds (up to the timeout); true when it did.</summary>
         public static bool Run(Func<bool> done, double seconds = 10)
         {
-            return Deployment.Current.Dispatcher.Run(done, TimeSpan.FromSeconds(seconds));
+            bool ok = Deployment.Current.Dispatcher.Run(done, TimeSpan.FromSeconds(seconds));
+            if (Host.ExitReason != null) throw new Exception("The app closed", Host.ExitReason);
+            return ok;
         }
 
         public static void RunFor(double seconds) { Deployment.Current.Dispatcher.Run(TimeSpan.FromSeconds(seconds)); }
@@ -57,6 +60,43 @@ namespace SkyManager.Tests
         public static T Field<T>(object page, string name)
         {
             return (T)page.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(page);
+        }
+
+        /// <summary>The cached listing: two folders, a photo and two documents.</summary>
+        public static void CachedListing()
+        {
+            WriteFile("tile.dat",
+                "f1\t2\t\tHolidays\t2 items\t\tfolder\n" +
+                "f2\t0\t\tWork\t0 items\t\tfolder\n" +
+                "p1\t\t\tbeach.jpg\t1 MB\thttps://storage.example/beach.jpg\t\n" +
+                "d1\t\tABC%2Freport.docx\treport.docx\t1 MB\t\tfile\n" +
+                "d2\t\tABC%2Fsong.mp3\tsong.mp3\t1 MB\t\tfile\n");
+        }
+
+        public static object Call(object page, string method, params object[] args)
+        {
+            return page.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(page, args);
+        }
+
+        /// <summary>A picture library in a fresh folder, with one album holding JPEGs of the given sizes.</summary>
+        public static string Pictures(string album, params int[] sizes)
+        {
+            string root = Path.Combine(Path.GetTempPath(), "phone-pictures-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, album));
+            for (int i = 0; i < sizes.Length; i += 2)
+                MakeJpeg(Path.Combine(root, album, "IMG_" + i / 2 + ".jpg"), sizes[i], sizes[i + 1]);
+            Environment.SetEnvironmentVariable("PHONE_PICTURES", root);
+            return root;
+        }
+
+        public static void MakeJpeg(string path, int width, int height)
+        {
+            using (var bitmap = new SkiaSharp.SKBitmap(width, height))
+            {
+                bitmap.Erase(SkiaSharp.SKColors.SteelBlue);
+                using (var data = SkiaSharp.SKImage.FromBitmap(bitmap).Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 80))
+                using (var f = File.Create(path)) data.SaveTo(f);
+            }
         }
 
         public static void WriteFile(string path, string text)

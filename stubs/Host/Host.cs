@@ -71,13 +71,15 @@ namespace PhoneHost
             if (e is System.Windows.Controls.TextBlock && ((System.Windows.Controls.TextBlock)e).Text.Length > 0) Host.Print("Screen: " + ((System.Windows.Controls.TextBlock)e).Text);
             if (e is System.Windows.Controls.ItemsControl)
             {
-                var items = ((System.Windows.Controls.ItemsControl)e).ItemsSource;
-                if (items != null)
-                    foreach (var item in items)
-                    {
-                        var name = item.GetType().GetProperty("name");
-                        Host.Print("List: " + (name == null ? item : name.GetValue(item)));
-                    }
+                var items = ((System.Windows.Controls.ItemsControl)e).ItemsSource ?? new object[0];
+                int count = 0;
+                foreach (var item in items)
+                {
+                    var name = item.GetType().GetProperty("name");
+                    Host.Print("List: " + (name == null ? item : name.GetValue(item)));
+                    count++;
+                }
+                if (count == 0) Host.Print("List: (empty)");
             }
             foreach (var p in new[] { "Content", "Child" })
             {

@@ -50,12 +50,6 @@ namespace Telerik.Windows.Controls
             if (isChecked) CheckedItems.Add(item); else CheckedItems.Remove(item);
             if (ItemCheckedStateChanged != null) ItemCheckedStateChanged(this, new ItemCheckedStateChangedEventArgs { Item = item, IsChecked = isChecked });
         }
-        /// <summary>Binding a virtualizing collection asks it for its first page, as the control does when it shows it.</summary>
-        public override IEnumerable ItemsSource
-        {
-            get { return base.ItemsSource; }
-            set { base.ItemsSource = value; var v = value as VirtualizingDataCollection; if (v != null) v.RequestPage(0); }
-        }
         public int ItemCount { get { return ItemsSource == null ? 0 : ItemsSource.Cast<object>().Count(); } }
     }
 
@@ -195,6 +189,7 @@ namespace Telerik.Windows.Data
     {
         object[] slots;
         readonly int pageSize;
+        public int PageSize { get { return pageSize; } }
         public VirtualizingDataCollection(int count, int pageSize) { slots = new object[count]; this.pageSize = pageSize; }
         public event EventHandler<VirtualizingDataCollectionItemsLoadingEventArgs> ItemsLoading;
         public int Count { get { return slots.Length; } }
@@ -205,7 +200,7 @@ namespace Telerik.Windows.Data
             foreach (var item in items) { if (i < slots.Length) slots[i] = item; i++; }
         }
         public void Clear() { slots = new object[0]; }
-        /// <summary>What the list control does when it shows slot index: asks for its page if it is empty.</summary>
+        /// <summary>What the list control does when the user scrolls to slot index: asks for its page if it is empty.</summary>
         public void RequestPage(int index)
         {
             if (index >= slots.Length || slots[index] != null) return;
