@@ -75,7 +75,8 @@ namespace SkyManager.Tests
 
         public static object Call(object page, string method, params object[] args)
         {
-            return page.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(page, args);
+            return page.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+                .First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(page, args);
         }
 
         /// <summary>A picture library in a fresh folder, with one album holding JPEGs of the given sizes.</summary>

@@ -285,7 +285,7 @@ namespace SkyManager
 					List<string> oPickerItemsSource = new List<string>();
 					// Picker entries step one month at a time from the earliest date, keeping the
 					// day of the first photo, and stop before the latest date. For dates 15.01 and
-					// 20.03 it yields 15.01.yyyy and 15.02.yyyy. All photos on one day give no
+					// 20.03 it yields 15.01, 15.02 and 15.03.yyyy. All photos on one day give no
 					// entries.
 					for ( ;dtMin < dtMax; dtMin = dtMin.AddMonths(1))
 					{
