@@ -266,6 +266,7 @@ namespace SkyManager
                     {
                         id = data,
                         type = typ,
+                        name = link,
                         link = link,
                         src = src.Length == 0 ? null : new Uri(src)
                     };

@@ -69,7 +69,9 @@ namespace PhoneHost
             var ui = e as UIElement;
             if (ui == null || ui.Visibility != Visibility.Visible) return;
             if (e is System.Windows.Controls.TextBlock && ((System.Windows.Controls.TextBlock)e).Text.Length > 0) Host.Print("Screen: " + ((System.Windows.Controls.TextBlock)e).Text);
-            if (e is System.Windows.Controls.ItemsControl)
+            if (e is System.Windows.Controls.ItemsControl && ((System.Windows.Controls.ItemsControl)e).Items.Count > 0)
+                foreach (var c in ((System.Windows.Controls.ItemsControl)e).Items) Walk(c);
+            else if (e is System.Windows.Controls.ItemsControl)
             {
                 var items = ((System.Windows.Controls.ItemsControl)e).ItemsSource ?? new object[0];
                 int count = 0;
