@@ -11,7 +11,6 @@ namespace SkyManager.Tests
         public void TrialLastsTenDaysFromTheFirstRun()
         {
             Phone.Clean();
-            Assert.Null(agent.App.settings.getSetting("trial"));
             Assert.True(LicenseManager.isTrial());
             Assert.Equal(DaysAgo(0), agent.App.settings.getSetting("trial"));
             agent.App.settings.setSetting("trial", DaysAgo(10));

@@ -104,7 +104,7 @@ namespace SkyManager.Tests
         }
 
         [Fact]
-        public void EditorShowsThePhotoAndSaveQueuesIt()
+        public void EditorCropsThePhotoAndSaveQueuesIt()
         {
             Phone.Clean();
             string file = Path.GetTempFileName();
@@ -120,6 +120,10 @@ namespace SkyManager.Tests
             var editor = Phone.Page<PhotoEditPage>();
             var image = Phone.Field<PanAndZoomImage>(editor, "photoViewer");
             Assert.True(Phone.Run(() => ((BitmapSource)image.Source).PixelWidth == 2000));
+            Click(editor.ApplicationBar, 0);
+            Assert.Equal(2, editor.ApplicationBar.Buttons.Count);
+            Click(editor.ApplicationBar, 0);
+            Assert.True(Phone.Run(() => ((BitmapSource)image.Source).PixelWidth == 1600));
             Click(editor.ApplicationBar, 1);
             Assert.Equal(0, agent.App.uploadManager.fileStatus("pic.jpg"));
             Assert.Equal("f1", agent.App.uploadManager.LOG["pic.jpg"].SDpath);

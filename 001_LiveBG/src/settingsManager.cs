@@ -21,10 +21,14 @@ namespace agent
             return def;
         }
 
+        /// <summary>Stores and saves the value; pages and their worker threads both write settings.</summary>
         public void setSetting(string key, string value)
         {
-            IsolatedStorageSettings.ApplicationSettings[key] = value;
-            IsolatedStorageSettings.ApplicationSettings.Save();
+            lock (this)
+            {
+                IsolatedStorageSettings.ApplicationSettings[key] = value;
+                IsolatedStorageSettings.ApplicationSettings.Save();
+            }
         }
     }
 }
