@@ -19,7 +19,12 @@ namespace SkyManager.Tests
         {
             Phone.Clean();
             Phone.Start("/about.xaml");
-            var list = Phone.Field<ListBox>(Phone.Page<about>(), "AppList");
+            var page = Phone.Page<about>();
+            Assert.Equal("Version 1.0.0.0", Phone.Field<TextBlock>(page, "VersionText").Text);
+            Assert.Equal("trial version", Phone.Field<TextBlock>(page, "TrialText").Text);
+            Assert.Equal(Visibility.Visible, Phone.Field<Grid>(page, "TrialPanel").Visibility);
+            Assert.True(Phone.Field<System.Windows.Media.Animation.Storyboard>(page, "PulseStoryboard").IsRunning);
+            var list = Phone.Field<ListBox>(page, "AppList");
             Assert.True(Phone.Run(() => list.ItemsSource != null));
             Assert.Equal(new[] { "Photo Frames", "Quick Notes", "Weather Board" }, list.ItemsSource.Cast<about.AppInfo>().Select(a => a.name));
             list.SelectedIndex = 1;
@@ -42,6 +47,7 @@ namespace SkyManager.Tests
             Phone.Clean();
             Phone.Start("/Trial.xaml");
             var page = Phone.Page<trial>();
+            Assert.Equal(App.Price, Phone.Field<TextBlock>(page, "PriceText").Text);
             var list = Phone.Field<ListBox>(page, "AppList");
             Assert.True(Phone.Run(() => list.ItemsSource != null));
             Assert.Equal(3, list.ItemsSource.Cast<trial.app>().Count());
