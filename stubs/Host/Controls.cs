@@ -63,7 +63,6 @@ namespace System.Windows.Controls
     public class UIElementCollection : Collection<UIElement> { }
     public class Grid : Panel { }
     public class StackPanel : Panel { public Orientation Orientation { get; set; } }
-    public class Canvas : Panel { }
     public class Border : FrameworkElement { public UIElement Child { get; set; } public Brush Background { get; set; } }
     public class ScrollViewer : ContentControl { }
 
@@ -71,7 +70,6 @@ namespace System.Windows.Controls
     {
         public string Text { get; set; } = "";
         public TextWrapping TextWrapping { get; set; }
-        public Style Style { get; set; }
         public Brush Foreground { get; set; }
         public double FontSize { get; set; }
     }

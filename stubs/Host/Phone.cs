@@ -239,7 +239,6 @@ namespace Microsoft.Phone.Shell
     {
         public static PhoneApplicationService Current { get; } = new PhoneApplicationService();
         public IdleDetectionMode UserIdleDetectionMode { get; set; }
-        public IdleDetectionMode ApplicationIdleDetectionMode { get; set; }
     }
 
     public abstract class ShellTileData { public string Title { get; set; } }
@@ -356,7 +355,6 @@ namespace Microsoft.Phone.Info
 namespace Microsoft.Phone.BackgroundTransfer
 {
     [Flags] public enum TransferPreferences { None = 0, AllowCellular = 1, AllowBattery = 2, AllowCellularAndBattery = 3 }
-    public enum TransferStatus { None, Transferring, Waiting, Completed }
     public class BackgroundTransferRequest
     {
         public BackgroundTransferRequest(Uri requestUri) { RequestUri = requestUri; }
@@ -366,7 +364,6 @@ namespace Microsoft.Phone.BackgroundTransfer
         public TransferPreferences TransferPreferences { get; set; }
         public long BytesSent { get; set; }
         public int StatusCode { get; set; }
-        public TransferStatus TransferStatus { get; set; }
         public event EventHandler<BackgroundTransferEventArgs> TransferStatusChanged;
         public event EventHandler<BackgroundTransferEventArgs> TransferProgressChanged;
     }

@@ -43,6 +43,5 @@ namespace System.Net
     public static class HttpUtility
     {
         public static string UrlEncode(string s) { return WebUtility.UrlEncode(s); }
-        public static string UrlDecode(string s) { return WebUtility.UrlDecode(s); }
     }
 }

@@ -60,7 +60,6 @@ namespace System.Windows
     }
 
     public class DataTemplate : DependencyObject { }
-    public class Style : DependencyObject { }
 
     public class UIElement : DependencyObject
     {
