@@ -42,18 +42,27 @@ namespace SkyManager.Tests
         }
 
         [Fact]
-        public void OfferPageListsTheAppsAndARefusedRegistrationLeavesTheAppUnlicensed()
+        public void OfferPageAfterAnAdShowsThePurchaseAndARefusedRegistrationLeavesTheAppUnlicensed()
         {
             Phone.Clean();
-            Phone.Start("/Trial.xaml");
+            Phone.Start("/MainPage.xaml");
+            App.getAds();
+            Assert.True(Phone.Run(() => App.dlStat == 2));
+            Phone.App.RootFrame.Navigate(new Uri("/Trial.xaml", UriKind.Relative));
+            Assert.True(Phone.Run(() => Phone.Page<trial>() != null));
             var page = Phone.Page<trial>();
             Assert.Equal(App.Price, Phone.Field<TextBlock>(page, "PriceText").Text);
+            Assert.Equal("$0.49", Phone.Field<TextBlock>(page, "SalePriceText").Text);
+            Assert.Equal(Visibility.Visible, Phone.Field<Grid>(page, "SaleBadgePath").Visibility);
+            Assert.Equal(Visibility.Visible, Phone.Field<Grid>(page, "PurchaseGrid").Visibility);
+            var purchase = Phone.Field<Button>(page, "PurchaseButton");
+            Assert.Equal(Visibility.Visible, purchase.Visibility);
             var list = Phone.Field<ListBox>(page, "AppList");
             Assert.True(Phone.Run(() => list.ItemsSource != null));
             Assert.Equal(3, list.ItemsSource.Cast<trial.app>().Count());
             Assert.StartsWith("/ToastPrompt.xaml?txt=2f8c1d52", App.others);
 
-            Phone.Field<Button>(page, "PurchaseButton").PerformClick();
+            purchase.PerformClick();
             Assert.True(Phone.Printed("WebBrowser: https://www.paypal.com/cgi-bin/webscr?cmd=_s-xclick&hosted_button_id=" + LicenseManager.ProductId));
             var browser = Phone.Field<Microsoft.Phone.Controls.WebBrowser>(page, "PaymentBrowser");
             browser.PageText = "<html>WC_visualid</html>";

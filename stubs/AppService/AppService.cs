@@ -1,7 +1,7 @@
 // Stand-in of the maker's app service (appSoap, SOAP 1.1 over HTTP), which can't be had. It
 // answers the operations the app calls from apps.csv: getother (the other apps as
-// "name,id,path"), adget (a blank image of the asked size and the store id of one of the other
-// apps); cilger and cilsah, the licence server, always refuse. Loopback only, at the address of
+// "name,id,path"), adget (a blank image of the asked size, the store id of one of the other
+// apps, and the asking app's pay-online flag and sale price); cilger and cilsah, the licence server, always refuse. Loopback only, at the address of
 // ServiceReferences.ClientConfig.
 using System;
 using System.IO;
@@ -67,9 +67,11 @@ namespace AppService
                     string client = (string)request.Element(Tempuri + "cId");
                     int size = Math.Max(1, (int)request.Element(Tempuri + "size"));
                     var others = apps.Where(a => a[0] != client).ToArray();
+                    var asking = apps.FirstOrDefault(a => a[0] == client);
                     reply = Reply("adget", new XElement(Tempuri + "adgetResult", Convert.ToBase64String(BlankImage(size))),
                         new XElement(Tempuri + "uri", others[random.Next(others.Length)][2]),
-                        new XElement(Tempuri + "PP", false));
+                        new XElement(Tempuri + "PP", asking != null && asking[4] == "true"),
+                        asking == null || asking[5] == "" ? null : new XElement(Tempuri + "sale", asking[5]));
                     break;
                 case "cilger":
                 case "cilsah":
