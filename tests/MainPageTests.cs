@@ -69,10 +69,25 @@ namespace SkyManager.Tests
         }
 
         [Fact]
-        public void ContextMenuOpenActsOnTheItemItWasOpenedOn()
+        public void ContextMenuActsOnTheItemItWasOpenedOn()
         {
             var page = StartMainPage();
-            Phone.Field<RadContextMenu>(page, "contextMenu").Open(Item(page, "beach.jpg"), "open");
+            var menu = Phone.Field<RadContextMenu>(page, "contextMenu");
+            var beach = Item(page, "beach.jpg");
+            MessageBox.NextAnswers.Enqueue(MessageBoxResult.Cancel);
+            menu.Open(Item(page, "report.docx"), "delete");
+            menu.Open(Item(page, "song.mp3"), "move");
+            Assert.Equal(Visibility.Visible, Phone.Field<StackPanel>(page, "actionPanel").Visibility);
+            Phone.App.RootFrame.PressBack();
+            Assert.Same(page, Phone.Page<MainPage>());
+            Assert.True(page.ApplicationBar.IsVisible);
+            menu.Open(Item(page, "song.mp3"), "move");
+            Phone.Field<RadDataBoundListBox>(page, "photoList").SelectedItem = Item(page, "Work");
+            // The storage client's request throws on its empty hidden header name, after the move has its ids.
+            Assert.Throws<ArgumentNullException>(() => Phone.Field<Button>(page, "primaryActionButton").PerformClick());
+            Assert.Equal(new[] { "d2" }, Phone.Field<string[]>(page, "marked"));
+
+            menu.Open(beach, "open");
             Assert.True(Phone.Run(() => Phone.Page<photo>() != null));
             Assert.Equal("p1", Phone.Page<photo>().NavigationContext.QueryString["id"]);
             Assert.True(App.refreshParent);
@@ -113,6 +128,16 @@ namespace SkyManager.Tests
             Assert.True(Phone.Run(() => Phone.Page<photolocal>() != null));
             Assert.Equal("f1", App.currentSDfolderId);
             Assert.Equal("в папку: Holidays", Phone.Field<Button>(local, "folderButton").Content);
+        }
+
+        [Fact]
+        public void FacebookMenuShowsTheSignInPageOnceItHasLoaded()
+        {
+            var page = StartMainPage();
+            ((ApplicationBarMenuItem)page.ApplicationBar.MenuItems[5]).PerformClick();
+            Assert.True(Phone.Run(() => Phone.Page<Facebook>() != null));
+            Assert.True(Phone.Printed("WebBrowser: https://graph.facebook.com/oauth/authorize?client_id="));
+            Assert.Equal(Visibility.Visible, Phone.Field<Microsoft.Phone.Controls.WebBrowser>(Phone.Page<Facebook>(), "LoginBrowser").Visibility);
         }
 
         [Fact]

@@ -157,7 +157,7 @@ namespace SkyManager
         {
             if (MessageBox.Show("This version is limited. Would you like to get the full version now?", "Full version", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
             {
-                // A dlStat above 0 sends the user to the notification page instead of the
+                // A dlStat above 0 sends the user to the offer page instead of the
                 // marketplace.
                 if (App.dlStat > 0)
                     NavigationService.Navigate(new Uri("/Trial.xaml", UriKind.Relative));
@@ -238,7 +238,8 @@ namespace SkyManager
                 if (typ == "folder" || typ == "album")
                 {
                     photoList.ItemsSource = null;
-                    currentSource.Clear();
+                    if (currentSource != null)
+                        currentSource.Clear();
                     folderId = data;
                     downloadRoot();
                 }
@@ -981,6 +982,9 @@ namespace SkyManager
         private void mnDetails_Click(object sender, EventArgs e)
         {
             photoList.ItemsSource = null;
+            // With no listing yet, the new view starts from an empty one.
+            if (currentSource == null)
+                currentSource = new VirtualizingDataCollection(0, pageSize);
             var button = base.ApplicationBar.MenuItems[1] as ApplicationBarMenuItem;
             if (photoList.VirtualizationStrategyDefinition is StackVirtualizationStrategyDefinition)
             {
@@ -1027,6 +1031,7 @@ namespace SkyManager
                     }
                     break;
                 case "move":
+                    marked = new string[] { delItem.id };
                     primaryActionButton.IsEnabled = false;
                     deleteThumb(true, true);
                     break;

@@ -168,7 +168,26 @@ namespace System.Windows.Media.Animation
         public static RepeatBehavior Forever { get { return new RepeatBehavior { IsForever = true }; } }
         public bool IsForever { get; private set; }
     }
-    /// <summary>Keeps its state only: Begin marks it running, Stop and Seek read back.</summary>
+    /// <summary>An animation of one property of a named element; Storyboard.Begin sets it to its end value.</summary>
+    public abstract class Timeline : DependencyObject
+    {
+        public string TargetName { get; set; }
+        public string TargetProperty { get; set; }
+        internal abstract object EndValue { get; }
+    }
+    public class DoubleAnimation : Timeline
+    {
+        public double? To { get; set; }
+        internal override object EndValue { get { return To; } }
+    }
+    public class DiscreteObjectKeyFrame : DependencyObject { public object Value { get; set; } }
+    public class ObjectAnimationUsingKeyFrames : Timeline
+    {
+        public List<DiscreteObjectKeyFrame> KeyFrames { get; } = new List<DiscreteObjectKeyFrame>();
+        internal override object EndValue { get { return KeyFrames.Count == 0 ? null : KeyFrames[KeyFrames.Count - 1].Value; } }
+    }
+    /// <summary>No animation runs: Begin marks it running and sets each animated property to its
+    /// end value, in the page that holds it; Stop and Seek keep state the code reads back.</summary>
     public class Storyboard : DependencyObject
     {
         public bool AutoReverse { get; set; }
@@ -176,7 +195,18 @@ namespace System.Windows.Media.Animation
         public bool IsRunning { get; private set; }
         public int BeginCount { get; private set; }
         public event EventHandler Completed;
-        public void Begin() { IsRunning = true; BeginCount++; }
+        public List<Timeline> Children { get; } = new List<Timeline>();
+        internal FrameworkElement Scope;
+        public void Begin()
+        {
+            IsRunning = true; BeginCount++;
+            foreach (var animation in Children)
+            {
+                var target = Scope == null ? null : Scope.FindName(animation.TargetName);
+                var property = target == null ? null : target.GetType().GetProperty(animation.TargetProperty);
+                if (property != null && animation.EndValue != null) property.SetValue(target, animation.EndValue);
+            }
+        }
         public void Stop() { IsRunning = false; }
         public void SeekAlignedToLastTick(TimeSpan offset) { IsRunning = AutoReverse; }
     }

@@ -28,7 +28,8 @@ namespace System.Windows.Media.Imaging
         }
     }
 
-    /// <summary>Reads its Uri (relative: the app's content folder; isostore:, a file path) on the UI queue, then raises ImageOpened or ImageFailed.</summary>
+    /// <summary>Reads its Uri (relative: the app's content folder; isostore:, a file path) on the UI queue, or loads
+    /// it (http, https) with .NET's HTTP client, then raises ImageOpened or ImageFailed on the UI queue.</summary>
     public class BitmapImage : BitmapSource
     {
         public BitmapImage() { }
@@ -42,11 +43,21 @@ namespace System.Windows.Media.Imaging
         public event EventHandler<RoutedEventArgs> ImageOpened;
         public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
 
+        static readonly System.Net.Http.HttpClient web = new System.Net.Http.HttpClient();
+
         void Open()
+        {
+            if (UriSource.IsAbsoluteUri && (UriSource.Scheme == "http" || UriSource.Scheme == "https"))
+                web.GetByteArrayAsync(UriSource).ContinueWith(t => Deployment.Current.Dispatcher.BeginInvoke(() => Opened(() => new MemoryStream(t.Result))));
+            else
+                Opened(() => OpenUri(UriSource));
+        }
+
+        void Opened(Func<Stream> open)
         {
             try
             {
-                using (var s = OpenUri(UriSource)) SetSource(s);
+                using (var s = open()) SetSource(s);
             }
             catch (Exception e)
             {
@@ -63,7 +74,7 @@ namespace System.Windows.Media.Imaging
                 using (var store = IsolatedStorageFile.GetUserStoreForApplication())
                     return new MemoryStream(ReadAll(store.OpenFile(s.Substring(9), FileMode.Open, FileAccess.Read)));
             if (uri.IsAbsoluteUri && uri.IsFile) return File.OpenRead(uri.LocalPath);
-            if (uri.IsAbsoluteUri) throw new IOException("The phone stand-in has no network: " + s);
+            if (uri.IsAbsoluteUri) throw new IOException("The phone stand-in can't open " + s);
             return File.OpenRead(Path.Combine(AppContext.BaseDirectory, s.TrimStart('/')));
         }
 

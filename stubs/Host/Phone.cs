@@ -173,8 +173,8 @@ namespace Microsoft.Phone.Controls
         public event EventHandler<NavigatingEventArgs> Navigating;
         public event EventHandler<NavigationEventArgs> Navigated;
         public event LoadCompletedEventHandler LoadCompleted;
-        /// <summary>The page text the host has for the next load; empty by default.</summary>
-        public string PageText { get; set; } = "";
+        /// <summary>The page text the host has for the next load; an empty document by default.</summary>
+        public string PageText { get; set; } = "<html><head></head><body></body></html>";
         public void Navigate(Uri uri)
         {
             Host.Print("WebBrowser: " + uri);

@@ -50,16 +50,14 @@ namespace Telerik.Windows.Controls
             if (isChecked) CheckedItems.Add(item); else CheckedItems.Remove(item);
             if (ItemCheckedStateChanged != null) ItemCheckedStateChanged(this, new ItemCheckedStateChangedEventArgs { Item = item, IsChecked = isChecked });
         }
-        public int ItemCount { get { return ItemsSource == null ? 0 : ItemsSource.Cast<object>().Count(); } }
     }
 
     public class ContextMenuItemSelectedEventArgs : EventArgs { public object SelectedItem { get; internal set; } }
 
     public class RadContextMenu : ItemsControl
     {
-        static readonly Dictionary<object, RadContextMenu> menus = new Dictionary<object, RadContextMenu>();
-        public static void SetContextMenu(DependencyObject element, RadContextMenu menu) { menus[element] = menu; }
-        public static RadContextMenu GetContextMenu(DependencyObject element) { RadContextMenu m; return menus.TryGetValue(element, out m) ? m : null; }
+        /// <summary>The attached menu (XAML); the page finds it by its name.</summary>
+        public static void SetContextMenu(DependencyObject element, RadContextMenu menu) { }
         /// <summary>The item container the menu was opened on (by a long press).</summary>
         public FrameworkElement FocusedElement { get; private set; }
         public event EventHandler<ContextMenuItemSelectedEventArgs> ItemTapped;

@@ -1,7 +1,8 @@
 // Stand-in for the phone's XAML loading (Application.LoadComponent): reads the embedded .xaml and
 // builds plain stand-in objects from it; x:Name registers for FindName, x:Key goes into
 // Resources, simple attributes set properties, event attributes join the component's methods.
-// Markup extensions are skipped; DataTemplate and Storyboard contents are not built.
+// Markup extensions are skipped; DataTemplate contents are not built; a Storyboard keeps the page
+// that holds it, to find its animations' targets.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -75,7 +76,9 @@ namespace PhoneHost
             {
                 Type t = TypeOf(e.Name);
                 if (t == typeof(string)) return e.Value;
+                if (t.IsEnum) return Enum.Parse(t, e.Value);
                 var o = Activator.CreateInstance(t);
+                if (o is Storyboard) ((Storyboard)o).Scope = names;
                 Fill(o, e);
                 return o;
             }
@@ -103,10 +106,11 @@ namespace PhoneHost
                 {
                     if (a.IsNamespaceDeclaration || a.Name == X + "Class" || a.Name == X + "Key") continue;
                     if (a.Name == X + "Name") { Register(a.Value, o); continue; }
+                    if (o is Timeline && a.Name.LocalName.StartsWith("Storyboard.")) { SetMember(o, a.Name.LocalName.Substring(11), a.Value); continue; }
                     if (a.Value.StartsWith("{") || a.Name.LocalName.Contains('.')) continue;
                     SetMember(o, a.Name.LocalName, a.Value);
                 }
-                if (o is DataTemplate || o is Storyboard) return;
+                if (o is DataTemplate) return;
                 foreach (var child in e.Elements())
                 {
                     string local = child.Name.LocalName;
@@ -141,7 +145,7 @@ namespace PhoneHost
 
             static void AddContent(object o, object child)
             {
-                foreach (var name in new[] { "Children", "Buttons", "Items" })
+                foreach (var name in new[] { "Children", "Buttons", "Items", "KeyFrames" })
                 {
                     var p = o.GetType().GetProperty(name);
                     if (p != null && p.GetValue(o) is IList) { ((IList)p.GetValue(o)).Add(child); return; }
