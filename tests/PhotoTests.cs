@@ -76,6 +76,8 @@ namespace SkyManager.Tests
             Phone.Call(page, "CheckBox_Click", null, null);
             var status = Phone.Field<TextBlock>(page, "statusText");
             Assert.True(Phone.Run(() => status.Text == "загружается: 1 (0Mb)"));
+            jump.SelectedItem = first;
+            Assert.True(Phone.Run(() => Phone.Field<CheckBox>(page, "uploadCheckBox").IsChecked == true));
             first.selected = false;
             Assert.Equal(0, agent.App.uploadManager.count);
         }
@@ -120,13 +122,19 @@ namespace SkyManager.Tests
             var editor = Phone.Page<PhotoEditPage>();
             var image = Phone.Field<PanAndZoomImage>(editor, "photoViewer");
             Assert.True(Phone.Run(() => ((BitmapSource)image.Source).PixelWidth == 2000));
+            var original = image.Source;
             Click(editor.ApplicationBar, 0);
             Assert.Equal(2, editor.ApplicationBar.Buttons.Count);
+            // The whole picture: the cropper starts a tenth inside each of its edges.
+            var crop = Phone.Field<cropper>(editor, "simbacrop");
+            var r = crop.CropRect;
+            crop.CropRect = new Rect(r.X - r.Width / 8, r.Y - r.Height / 8, r.Width * 1.25, r.Height * 1.25);
             Click(editor.ApplicationBar, 0);
-            Assert.True(Phone.Run(() => ((BitmapSource)image.Source).PixelWidth == 1600));
+            Assert.True(Phone.Run(() => image.Source != original));
+            Assert.Equal(new[] { 2000, 1600 }, new[] { ((BitmapSource)image.Source).PixelWidth, ((BitmapSource)image.Source).PixelHeight });
             Click(editor.ApplicationBar, 1);
             Assert.Equal(0, agent.App.uploadManager.fileStatus("pic.jpg"));
-            Assert.Equal("f1", agent.App.uploadManager.LOG["pic.jpg"].SDpath);
+            Assert.Equal(1, agent.App.uploadManager.getQueued(false));
             Assert.Equal(Visibility.Visible, Phone.Field<Grid>(editor, "progressGrid").Visibility);
             Phone.Field<Button>(editor, "uploadNowButton").PerformTap();
             Assert.True(Phone.Run(() => Phone.Page<uploads>() != null));
@@ -139,13 +147,23 @@ namespace SkyManager.Tests
             Assert.True(Phone.Run(() => Phone.Printed("Picture saved: Saved Pictures/tempimg.jpg")));
             var saved = new MediaLibrary().RootPictureAlbum.Albums.First(a => a.Name == "Saved Pictures").Pictures.Single();
             Assert.Equal(new[] { 1000, 1000 }, new[] { saved.Width, saved.Height });
+
+            // Edited again, the queued copy is queued once more under its name.
+            Click(viewer.ApplicationBar, 0);
+            Assert.True(Phone.Run(() => Phone.Page<PhotoEditPage>() != null));
+            Click(Phone.Page<PhotoEditPage>().ApplicationBar, 1);
+            Assert.Equal(0, agent.App.uploadManager.fileStatus("pic.jpg"));
+            Assert.Equal(1, agent.App.uploadManager.count);
         }
 
         [Fact]
         public void UploadCenterShowsTheQueueTheAlbumAndResets()
         {
             Phone.Clean();
-            Phone.Pictures("Camera Roll", 64, 48, 64, 48);
+            string root = Phone.Pictures("Camera Roll", 64, 48, 64, 48);
+            Directory.CreateDirectory(Path.Combine(root, "Screenshots"));
+            for (int i = 0; i < 3; i++) Phone.MakeJpeg(Path.Combine(root, "Screenshots", i + ".jpg"), 8, 8);
+            agent.App.settings.setSetting("camFolder", "Camera Roll");
             agent.App.uploadManager.addFile(new WriteableBitmap(8, 8), "IMG_0.jpg", "f1", "", "A", "", false);
             agent.App.uploadManager.addFile(new WriteableBitmap(8, 8), "manual.jpg", "f1", "", "A", "", true);
             Phone.Start("/MainPage.xaml");
@@ -159,6 +177,7 @@ namespace SkyManager.Tests
             Assert.True(Phone.Run(() => queued.Text.Length > 0));
             Assert.Equal("1 files in queue - 0MB", queued.Text);
             Assert.StartsWith("Focused on this album:\n2 files", Phone.Field<TextBlock>(page, "pendingInfoText").Text);
+            Assert.StartsWith("1 files pending", Phone.Field<TextBlock>(page, "ignoredInfoText").Text);
 
             Phone.Field<TextBlock>(page, "ignoredInfoText").PerformTap();
             Assert.True(Phone.Run(() => Phone.Page<dejadas>() != null));

@@ -26,6 +26,7 @@ namespace SkyManager.Tests
             Assert.Equal(2, q.addFile(new WriteableBitmap(32, 32), "b.jpg", "f2", "", "Work", "", true));
             Assert.Equal(1, q.getQueued(true));
             Assert.Equal(1, q.getQueued(false));
+            Assert.Equal(new[] { "a.jpg" }, q.LOG.Keys);
             Assert.Equal(uploadManager.FILESTATUS.SAVED, q.fileStatus("a.jpg"));
             Assert.Equal(uploadManager.FILESTATUS.UNKNOWN, q.fileStatus("c.jpg"));
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
@@ -35,6 +36,7 @@ namespace SkyManager.Tests
             q.editFile("a.jpg", "f9", "Other", "", "");
             Assert.Equal("Other", q.LOG["a.jpg"].SDname);
             Assert.Equal("f9", new uploadManager().LOG["a.jpg"].SDpath);
+            Assert.Equal(1, new uploadManager().getQueued(false));
 
             Assert.Equal(1, q.removeFile("b.jpg"));
             Assert.Equal(0, q.getQueuedBytes(false));

@@ -10,8 +10,9 @@ namespace agent
 {
     /// <summary>
     /// The upload queue. Each queued picture is kept in isolated storage under
-    /// /Shared/ShellContent/&lt;name&gt;, where the pages read it back, and LOG keeps its target
-    /// folder and state until it is uploaded or removed.
+    /// /Shared/ShellContent/&lt;name&gt;, where the pages read it back, and LOG keeps the target
+    /// folder and state of the album's pictures until they are uploaded or removed; the pictures
+    /// queued by hand are kept beside them, in byHand.
     /// </summary>
     public class uploadManager
     {
@@ -39,6 +40,7 @@ namespace agent
         const string LOGFILE = "uploads.log";
 
         public Dictionary<string, LogEntry> LOG = new Dictionary<string, LogEntry>();
+        readonly Dictionary<string, LogEntry> byHand = new Dictionary<string, LogEntry>();
         Queue<string> pending;
         bool failed;
 
@@ -51,24 +53,36 @@ namespace agent
                     for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
                     {
                         string[] p = line.Split('\t');
-                        LOG[p[0]] = new LogEntry { SDpath = p[1], SDname = p[2], state = int.Parse(p[3]), album = p[4] == "1", bytes = long.Parse(p[5]) };
+                        of(p[4] == "1")[p[0]] = new LogEntry { SDpath = p[1], SDname = p[2], state = int.Parse(p[3]), album = p[4] == "1", bytes = long.Parse(p[5]) };
                     }
             }
         }
 
-        public int count { get { return getQueued(false) + getQueued(true); } }
-        public long bytes { get { return getQueuedBytes(false) + getQueuedBytes(true); } }
+        Dictionary<string, LogEntry> of(bool album) { return album ? LOG : byHand; }
+        IEnumerable<KeyValuePair<string, LogEntry>> all { get { return LOG.Concat(byHand); } }
+        LogEntry find(string name)
+        {
+            LogEntry e;
+            return name != null && (LOG.TryGetValue(name, out e) || byHand.TryGetValue(name, out e)) ? e : null;
+        }
 
-        public int getQueued(bool album) { return LOG.Values.Count(e => e.album == album && e.state == FILESTATUS.SAVED); }
-        public int getUploaded(bool album) { return LOG.Values.Count(e => e.album == album && e.state == FILESTATUS.UPLOADED); }
-        public long getQueuedBytes(bool album) { return LOG.Values.Where(e => e.album == album && e.state == FILESTATUS.SAVED).Sum(e => e.bytes); }
-        public long getUploadedBytes(bool album) { return LOG.Values.Where(e => e.album == album && e.state == FILESTATUS.UPLOADED).Sum(e => e.bytes); }
+        // The readers take the writers' lock: the pages write from pool threads.
+        public int count { get { lock (LOG) return getQueued(false) + getQueued(true); } }
+        public long bytes { get { lock (LOG) return getQueuedBytes(false) + getQueuedBytes(true); } }
+
+        public int getQueued(bool album) { lock (LOG) return of(album).Values.Count(e => e.state == FILESTATUS.SAVED); }
+        public int getUploaded(bool album) { lock (LOG) return of(album).Values.Count(e => e.state == FILESTATUS.UPLOADED); }
+        public long getQueuedBytes(bool album) { lock (LOG) return of(album).Values.Where(e => e.state == FILESTATUS.SAVED).Sum(e => e.bytes); }
+        public long getUploadedBytes(bool album) { lock (LOG) return of(album).Values.Where(e => e.state == FILESTATUS.UPLOADED).Sum(e => e.bytes); }
 
         /// <summary>-1 when the file is not in the queue, else its state (SAVED or UPLOADED).</summary>
         public int fileStatus(string name)
         {
-            LogEntry e;
-            return name != null && LOG.TryGetValue(name, out e) ? e.state : FILESTATUS.UNKNOWN;
+            lock (LOG)
+            {
+                LogEntry e = find(name);
+                return e != null ? e.state : FILESTATUS.UNKNOWN;
+            }
         }
 
         /// <summary>
@@ -114,7 +128,8 @@ namespace agent
 
         int log(string name, string folderId, string folderName, bool album, long size)
         {
-            LOG[name] = new LogEntry { SDpath = folderId, SDname = folderName, state = FILESTATUS.SAVED, album = album, bytes = size };
+            of(!album).Remove(name);
+            of(album)[name] = new LogEntry { SDpath = folderId, SDname = folderName, state = FILESTATUS.SAVED, album = album, bytes = size };
             save();
             return count;
         }
@@ -124,7 +139,7 @@ namespace agent
         {
             lock (LOG)
             {
-                if (LOG.Remove(name))
+                if (LOG.Remove(name) | byHand.Remove(name))
                     using (var store = IsolatedStorageFile.GetUserStoreForApplication())
                         if (store.FileExists(FOLDER + name)) store.DeleteFile(FOLDER + name);
                 save();
@@ -135,8 +150,8 @@ namespace agent
         /// <summary>Points a queued file at another folder.</summary>
         public void editFile(string name, string folderId, string folderName, string unused1, string unused2)
         {
-            LogEntry e;
-            if (!LOG.TryGetValue(name, out e)) return;
+            LogEntry e = find(name);
+            if (e == null) return;
             e.SDpath = folderId;
             e.SDname = folderName;
             save();
@@ -147,7 +162,7 @@ namespace agent
         {
             lock (LOG)
             {
-                foreach (string name in LOG.Keys.ToList()) removeFile(name);
+                foreach (string name in all.Select(p => p.Key).ToList()) removeFile(name);
             }
         }
 
@@ -158,7 +173,7 @@ namespace agent
         /// </summary>
         public void startUpload()
         {
-            pending = new Queue<string>(LOG.Where(p => p.Value.state == FILESTATUS.SAVED).Select(p => p.Key));
+            pending = new Queue<string>(all.Where(p => p.Value.state == FILESTATUS.SAVED).Select(p => p.Key));
             failed = false;
             if (App.SD == null) App.SD = new SkyDrive();
             App.SD.connected += connected;
@@ -198,7 +213,7 @@ namespace agent
                 return;
             }
             string name = queue.Peek();
-            App.SD.postFromFile(FOLDER + name, LOG[name].SDpath, name);
+            App.SD.postFromFile(FOLDER + name, find(name).SDpath, name);
         }
 
         void filedone(bool ok, string name)
@@ -206,7 +221,7 @@ namespace agent
             var queue = pending;
             if (queue == null) return;
             queue.Dequeue();
-            if (ok) { LOG[name].state = FILESTATUS.UPLOADED; save(); }
+            if (ok) { find(name).state = FILESTATUS.UPLOADED; save(); }
             else failed = true;
             if (finishedOneUpload != null) finishedOneUpload(ok, name);
             next();
@@ -216,7 +231,7 @@ namespace agent
         {
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
             using (var writer = new StreamWriter(store.CreateFile(LOGFILE)))
-                foreach (var p in LOG)
+                foreach (var p in all)
                     writer.WriteLine(string.Join("\t", p.Key, p.Value.SDpath, p.Value.SDname, p.Value.state, p.Value.album ? "1" : "0", p.Value.bytes));
         }
     }

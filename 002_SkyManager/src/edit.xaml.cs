@@ -86,12 +86,9 @@ namespace SkyManager
                     else
                     {
                         photoViewer.Source = new BitmapImage(a.full);
-
-                        // Name and album are set only on this branch, so for a SAVED photo they
-                        // stay null when save queues the file.
-                        name = App.PHOTOS.First(b => b.id == id).name;
-                        album = this.NavigationContext.QueryString["album"].ToString();
                     }
+                    name = App.PHOTOS.First(b => b.id == id).name;
+                    album = this.NavigationContext.QueryString["album"].ToString();
                 }
         }
 

@@ -263,7 +263,7 @@ namespace SkyManager
             if (pip == null || bState == 0)  //Список выбранных фотографий пуст
             {
                 pip = new List<ImageWrapper>();
-				string preferedAlbum = agent.App.settings.getSetting("photoAlbum", "Camera Roll"); //ищем название альбома
+				string preferedAlbum = agent.App.settings.getSetting("camFolder", "Camera Roll"); //ищем название альбома
 				PictureAlbum PhoneCameraAlbum = _library.RootPictureAlbum.Albums.FirstOrDefault(album => album.Name == preferedAlbum);
 				if (PhoneCameraAlbum == null)
 				{
@@ -439,6 +439,9 @@ namespace SkyManager
 				// laid out before its items and selection are set.
 				Dispatcher.BeginInvoke(() =>
 				{
+					// Allowed before binding: the slide view's first item becomes current as it
+					// is bound, and choosing that same photo raises no further event.
+					bLoaded = true;
 					Bind();
 					slideView.SelectedItem = selected;
 				});

@@ -35,7 +35,7 @@ namespace SkyManager
             var mediaLibrary = new MediaLibrary();
             AlbumPicker.ItemsSource = mediaLibrary.RootPictureAlbum.Albums;
             // Falls back to a null selection when the saved album name no longer exists; Save then
-            // fails on the cast.
+            // keeps the saved name.
             AlbumPicker.SelectedItem = mediaLibrary.RootPictureAlbum.Albums.FirstOrDefault(album => album.Name == agent.App.settings.getSetting("camFolder", "Camera Roll"));
 
             QualityPicker.Value = Convert.ToInt16(agent.App.settings.getSetting("maxPictureSize", "1024"));
@@ -56,7 +56,8 @@ namespace SkyManager
 
         private void btnSave_Click(object sender, EventArgs e)
         {
-            agent.App.settings.setSetting("camFolder", (AlbumPicker.SelectedItem as PictureAlbum).Name);
+            if (AlbumPicker.SelectedItem != null)
+                agent.App.settings.setSetting("camFolder", (AlbumPicker.SelectedItem as PictureAlbum).Name);
             agent.App.settings.setSetting("maxPictureSize", QualityPicker.Value.ToString());
             agent.App.settings.setSetting("width", WidthPicker.Value.ToString());
             
@@ -69,7 +70,7 @@ namespace SkyManager
 
         private void decide_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            // Passes the current, possibly unsaved, width to the archive page.
+            // Passes the current, possibly unsaved, width to the size preview page.
             NavigationService.Navigate(new Uri("/decide.xaml?width=" + WidthPicker.Value.ToString(), UriKind.Relative));
         }
 

@@ -247,7 +247,7 @@ namespace SkyManager
                 // calc size in bytes
                 MediaLibrary m = new MediaLibrary();
 
-                var album = m.RootPictureAlbum.Albums.FirstOrDefault(pa => pa.Name == agent.App.settings.getSetting("album", "skydrive"));
+                var album = m.RootPictureAlbum.Albums.FirstOrDefault(pa => pa.Name == agent.App.settings.getSetting("camFolder", "skydrive"));
                 // Falls back to the album with the most pictures; First throws if the library has
                 // no albums at all.
                 if (album == null) album = m.RootPictureAlbum.Albums.OrderByDescending(pa => pa.Pictures.Count).First();

@@ -83,6 +83,16 @@ namespace System.Windows.Controls
     {
         public ImageSource Source { get; set; }
         public Stretch Stretch { get; set; }
+        /// <summary>With no size set, its picture scaled uniformly to fit the 480x800 screen.</summary>
+        public override double ActualWidth { get { return Laid(Width, true); } }
+        public override double ActualHeight { get { return Laid(Height, false); } }
+        double Laid(double set, bool width)
+        {
+            var picture = Source as System.Windows.Media.Imaging.BitmapSource;
+            if (!double.IsNaN(set) || picture == null || picture.PixelWidth == 0) return width ? base.ActualWidth : base.ActualHeight;
+            double scale = Math.Min(480.0 / picture.PixelWidth, 800.0 / picture.PixelHeight);
+            return (width ? picture.PixelWidth : picture.PixelHeight) * scale;
+        }
     }
     public class ProgressBar : Control { public bool IsIndeterminate { get; set; } public double Value { get; set; } }
 

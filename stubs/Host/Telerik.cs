@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -139,20 +140,37 @@ namespace Telerik.Windows.Controls.SlideView
 
 namespace Telerik.Windows.Controls
 {
-    /// <summary>The slide view: the selected item's container holds a PanAndZoomImage showing the item's "image".</summary>
+    /// <summary>The slide view: it always has a current item (the first, when its items are set); the
+    /// current item's container holds a PanAndZoomImage showing the item's "image", and follows
+    /// the item's PropertyChanged("image"), as the binding does.</summary>
     public class RadSlideView : Selector
     {
         public ContentControl SelectedItemContainer { get; private set; }
+        public override IEnumerable ItemsSource
+        {
+            get { return base.ItemsSource; }
+            set { base.ItemsSource = value; if (value != null) SelectedItem = value.Cast<object>().FirstOrDefault(); }
+        }
         protected override void OnSelectionChanged(object old, object now)
         {
+            if (old is INotifyPropertyChanged) ((INotifyPropertyChanged)old).PropertyChanged -= ImageChanged;
             SelectedItemContainer = null;
             if (now != null)
             {
-                var p = now.GetType().GetProperty("image");
-                var image = new SlideView.PanAndZoomImage { Source = p == null ? null : p.GetValue(now) as ImageSource };
-                SelectedItemContainer = new ContentControl { Content = image, DataContext = now };
+                SelectedItemContainer = new ContentControl { Content = new SlideView.PanAndZoomImage { Source = ImageOf(now) }, DataContext = now };
+                if (now is INotifyPropertyChanged) ((INotifyPropertyChanged)now).PropertyChanged += ImageChanged;
             }
             base.OnSelectionChanged(old, now);
+        }
+        static ImageSource ImageOf(object item)
+        {
+            var p = item.GetType().GetProperty("image");
+            return p == null ? null : p.GetValue(item) as ImageSource;
+        }
+        void ImageChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "image" && SelectedItemContainer != null && SelectedItemContainer.DataContext == sender)
+                ((SlideView.PanAndZoomImage)SelectedItemContainer.Content).Source = ImageOf(sender);
         }
     }
 }

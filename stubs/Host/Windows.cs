@@ -90,8 +90,8 @@ namespace System.Windows
         public string Name { get; set; }
         public double Width { get; set; } = double.NaN;
         public double Height { get; set; } = double.NaN;
-        public double ActualWidth { get { return double.IsNaN(Width) ? 480 : Width; } }
-        public double ActualHeight { get { return double.IsNaN(Height) ? 800 : Height; } }
+        public virtual double ActualWidth { get { return double.IsNaN(Width) ? 480 : Width; } }
+        public virtual double ActualHeight { get { return double.IsNaN(Height) ? 800 : Height; } }
         public Thickness Margin { get; set; }
         public HorizontalAlignment HorizontalAlignment { get; set; }
         public VerticalAlignment VerticalAlignment { get; set; }
