@@ -36,11 +36,16 @@ namespace SkyManager.Tests
             SkyManager.App.refreshParent = false;
         }
 
+        /// <summary>Starts the app at MainPage, behind its trial check, then opens the page of uri from there.</summary>
         public static void Start(string uri)
         {
             App = new App();
-            App.RootFrame.Navigate(new Uri(uri, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/MainPage.xaml" + (uri.StartsWith("/MainPage.xaml") ? uri.Substring(14) : ""), UriKind.Relative));
             Run(() => App.RootFrame.Content != null);
+            if (uri.StartsWith("/MainPage.xaml")) return;
+            var main = App.RootFrame.Content;
+            App.RootFrame.Navigate(new Uri(uri, UriKind.Relative));
+            Run(() => App.RootFrame.Content != main);
         }
 
         public static T Page<T>() where T : class { return App.RootFrame.Content as T; }
