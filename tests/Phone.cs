@@ -40,9 +40,9 @@ namespace SkyManager.Tests
         public static void Start(string uri)
         {
             App = new App();
-            App.RootFrame.Navigate(new Uri("/MainPage.xaml" + (uri.StartsWith("/MainPage.xaml") ? uri.Substring(14) : ""), UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
             Run(() => App.RootFrame.Content != null);
-            if (uri.StartsWith("/MainPage.xaml")) return;
+            if (uri == "/MainPage.xaml") return;
             var main = App.RootFrame.Content;
             App.RootFrame.Navigate(new Uri(uri, UriKind.Relative));
             Run(() => App.RootFrame.Content != main);
