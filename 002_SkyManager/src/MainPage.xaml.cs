@@ -454,7 +454,7 @@ namespace SkyManager
                     // The link is built from the part of the id after its first "!".
                     int oi = thumbnail.IndexOf("!") + 1;
                     thumbnail = thumbnail.Substring(oi);
-                    thumbnail = thumbnail.Substring(0, thumbnail.IndexOf("!", oi));
+                    thumbnail = thumbnail.Substring(0, thumbnail.IndexOf("!"));
                     d.Add(new Thumb
                     {
                         id = files.id,
