@@ -80,6 +80,18 @@ namespace SkyManager.Tests
         }
 
         [Fact]
+        public void AnUploadBodyCarriesTheQueuedFileAndLeavesItClosed()
+        {
+            Phone.Clean();
+            agent.App.uploadManager.addFile(new WriteableBitmap(8, 8), "x.jpg", "f1", "", "A", "", true);
+            var body = new MemoryStream();
+            new Live_BG.SkyDrive.DataContractMultiPartSerializer("b").writeStream(body, uploadManager.FOLDER + "x.jpg", "x.jpg");
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var file = store.OpenFile(uploadManager.FOLDER + "x.jpg", FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.True(body.Length > file.Length);
+        }
+
+        [Fact]
         public void CropRectFollowsCalibrationAndAHandleMove()
         {
             Phone.Clean();

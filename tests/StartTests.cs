@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Telerik.Windows.Controls;
 using Xunit;
@@ -22,5 +24,23 @@ namespace SkyManager.Tests
             Assert.Equal("p1", Assert.Single(App.PHOTOS).id);
             Assert.True(Phone.Run(() => Phone.Printed("MessageBox: Could not connect to SkyDrive.")));
         }
-    }
+    
+        [Fact]
+        public void ARenewedConnectionSavesTheNewRefreshToken()
+        {
+            Phone.Clean();
+            agent.App.settings.setSetting(Live_BG.LiveOS._S(0xbea), "old");
+            string token = Path.GetTempFileName();
+            File.WriteAllText(token, "{\"access_token\":\"a2\",\"refresh_token\":\"new\"}");
+            var sd = new Live_BG.SkyDrive();
+            typeof(Live_BG.SkyDrive).GetField("refreshTokenURL", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(sd, new Uri(token).AbsoluteUri);
+            bool? ok = null;
+            sd.connected += r => ok = r;
+            sd.Connect();
+            Assert.True(Phone.Run(() => ok != null));
+            Assert.True(ok);
+            Assert.Equal("a2", sd.accessToken);
+            Assert.Equal("new", agent.App.settings.getSetting(Live_BG.LiveOS._S(0xbea)));
+        }
+}
 }

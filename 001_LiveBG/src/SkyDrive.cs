@@ -88,6 +88,8 @@ namespace Live_BG
 
         private Stack<string> filerems;
         private bool filerem_err;
+        private int filepending;
+        private readonly object filelock = new object();
         private string movedest;
 
         public event _result connected { add { callbackConnect += value; } remove { callbackConnect -= value; } }
@@ -168,7 +170,7 @@ namespace Live_BG
             var request = (HttpWebRequest)result.AsyncState;
             try
             {
-                var response = (HttpWebResponse)request.EndGetResponse(result);
+                using var response = (HttpWebResponse)request.EndGetResponse(result);
                 // Non-OK responses that don't throw raise no gotRoot event at all.
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
@@ -210,7 +212,7 @@ namespace Live_BG
             var request = (HttpWebRequest)result.AsyncState;
             try
             {
-                var response = (HttpWebResponse)request.EndGetResponse(result);
+                using var response = (HttpWebResponse)request.EndGetResponse(result);
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
                     string jsonresult = "";
@@ -229,17 +231,22 @@ namespace Live_BG
         /// </summary>
         public void remove(string[] fileIDs)
         {
-            // The Stack is built from the array, so IDs are popped last-first. An empty array
-            // makes this first Pop throw InvalidOperationException before any request is sent.
-            filerems = new Stack<string>(fileIDs);
-            filerem_err = false;
-            makeRequestPut(_removedFile, filerems.Pop());
-            // Two more requests start only when more than two IDs remain after the first pop. Each
-            // completion then pops the next ID, so at most three deletes are in flight at once.
-            if (filerems.Count > 2)
+            lock (filelock)
             {
+                // The Stack is built from the array, so IDs are popped last-first. An empty array
+                // makes this first Pop throw InvalidOperationException before any request is sent.
+                filerems = new Stack<string>(fileIDs);
+                filerem_err = false;
+                filepending = 1;
                 makeRequestPut(_removedFile, filerems.Pop());
-                makeRequestPut(_removedFile, filerems.Pop());
+                // Two more requests start only when more than two IDs remain after the first pop. Each
+                // completion then pops the next ID, so at most three deletes are in flight at once.
+                if (filerems.Count > 2)
+                {
+                    filepending = 3;
+                    makeRequestPut(_removedFile, filerems.Pop());
+                    makeRequestPut(_removedFile, filerems.Pop());
+                }
             }
         }
         private void _removedFile(IAsyncResult result)
@@ -247,24 +254,28 @@ namespace Live_BG
             var request = (HttpWebRequest)result.AsyncState;
             try
             {
-                var response = (HttpWebResponse)request.EndGetResponse(result);
+                using var response = (HttpWebResponse)request.EndGetResponse(result);
                 // Only 204 No Content counts as a successful delete. Any other status, or an
                 // exception, marks the whole batch as failed.
                 if (response.StatusCode != HttpStatusCode.NoContent) filerem_err = true;
             }
             catch { filerem_err = true; }
-            // filerems is cleared once the result has been reported, so any completion that
-            // arrives after that returns here without reporting again.
-            if (filerems == null) return;
-            // The stack is empty once the last ID has been popped, so the outcome is reported
-            // then. filerem_err stays true if any earlier delete failed.
-            if (filerems.Count == 0)
+            lock (filelock)
             {
-                callbackRemoved(filerem_err == false);
-                filerems = null;
-                return;
+                // filerems is cleared once the result has been reported, so any completion that
+                // arrives after that returns here without reporting again.
+                if (filerems == null) return;
+                // Once the last ID has been popped, the outcome is reported by the last delete
+                // still in flight. filerem_err stays true if any delete failed.
+                if (filerems.Count == 0)
+                {
+                    if (--filepending > 0) return;
+                    callbackRemoved(filerem_err == false);
+                    filerems = null;
+                    return;
+                }
+                makeRequestPut(_removedFile, filerems.Pop());
             }
-            makeRequestPut(_removedFile, filerems.Pop());
         }
 
         /// <summary>
@@ -272,20 +283,25 @@ namespace Live_BG
         /// </summary>
         public void move(string[] fileIDs, string destinationID)
         {
-            // Moves share filerems and filerem_err with remove, so a move and a remove should not
-            // run at the same time.
-            filerems = new Stack<string>(fileIDs);
-            filerem_err = false;
-            // The destination is kept so that follow-up requests started from _movedFile can
-            // rebuild the same body.
-            movedest = destinationID;
-            makeRequestPut(_movedFile, filerems.Pop(), LiveOS._S(0xaaa) + destinationID + LiveOS._S(0xacb));
-            // The fan-out is the same as in remove: one request, plus two more if more than two
-            // IDs remain.
-            if (filerems.Count > 2)
+            lock (filelock)
             {
+                // Moves share filerems and filerem_err with remove, so a move and a remove should not
+                // run at the same time.
+                filerems = new Stack<string>(fileIDs);
+                filerem_err = false;
+                // The destination is kept so that follow-up requests started from _movedFile can
+                // rebuild the same body.
+                movedest = destinationID;
+                filepending = 1;
                 makeRequestPut(_movedFile, filerems.Pop(), LiveOS._S(0xaaa) + destinationID + LiveOS._S(0xacb));
-                makeRequestPut(_movedFile, filerems.Pop(), LiveOS._S(0xaaa) + destinationID + LiveOS._S(0xacb));
+                // The fan-out is the same as in remove: one request, plus two more if more than two
+                // IDs remain.
+                if (filerems.Count > 2)
+                {
+                    filepending = 3;
+                    makeRequestPut(_movedFile, filerems.Pop(), LiveOS._S(0xaaa) + destinationID + LiveOS._S(0xacb));
+                    makeRequestPut(_movedFile, filerems.Pop(), LiveOS._S(0xaaa) + destinationID + LiveOS._S(0xacb));
+                }
             }
         }
         private void _movedFile(object sender, UploadStringCompletedEventArgs e)
@@ -293,14 +309,18 @@ namespace Live_BG
             // Any transport or HTTP error from WebClient marks the batch as failed. The status
             // code itself is not checked.
             if (e.Error != null) filerem_err = true;
-            if (filerems == null) return;
-            if (filerems.Count == 0)
+            lock (filelock)
             {
-                callbackMoved(filerem_err == false);
-                filerems = null;
-                return;
+                if (filerems == null) return;
+                if (filerems.Count == 0)
+                {
+                    if (--filepending > 0) return;
+                    callbackMoved(filerem_err == false);
+                    filerems = null;
+                    return;
+                }
+                makeRequestPut(_movedFile, filerems.Pop(), LiveOS._S(0xaaa) + movedest + LiveOS._S(0xacb));
             }
-            makeRequestPut(_movedFile, filerems.Pop(), LiveOS._S(0xaaa) + movedest + LiveOS._S(0xacb));
         }
 
         /// <summary>
@@ -310,7 +330,7 @@ namespace Live_BG
         {
             createName = name;
             createID = parentid;
-            makeRequestPost(_createdFolderData, parentid, LiveOS._S(0xad0) + name + LiveOS._S(0xae5));
+            makeRequestPost(_createdFolderData, parentid, LiveOS._S(0xad0) + name.Replace("\\", "\\\\").Replace("\"", "\\\"") + LiveOS._S(0xae5));
         }
         /// <summary>
         /// A non-null argument signals failure and null signals success. The new folder's ID is not
@@ -349,26 +369,30 @@ namespace Live_BG
             // thread.
             request.BeginGetRequestStream(delegate(IAsyncResult requestState)
             {
-                var serializer = new DataContractMultiPartSerializer(boundary);
-                var request1 = (HttpWebRequest)requestState.AsyncState;
-                var stream = request1.EndGetRequestStream(requestState);
-                serializer.WriteObject(stream, requestObject);
-                // The request stream must be closed before BeginGetResponse, or the body is never
-                // completed.
-                stream.Close();
-
-                request1.BeginGetResponse(delegate(IAsyncResult responseState)
+                try
                 {
-                    try
+                    var serializer = new DataContractMultiPartSerializer(boundary);
+                    var request1 = (HttpWebRequest)requestState.AsyncState;
+                    var stream = request1.EndGetRequestStream(requestState);
+                    serializer.WriteObject(stream, requestObject);
+                    // The request stream must be closed before BeginGetResponse, or the body is never
+                    // completed.
+                    stream.Close();
+
+                    request1.BeginGetResponse(delegate(IAsyncResult responseState)
                     {
-                        var request2 = (HttpWebRequest)responseState.AsyncState;
-                        HttpWebResponse response = (HttpWebResponse)request2.EndGetResponse(responseState);
-                        // Only 201 Created counts as success.
-                        if (response.StatusCode == HttpStatusCode.Created) { callbackFiledone(true, filename); return; }
-                        callbackFiledone(false, filename);
-                    }
-                    catch { callbackFiledone(false, filename); }
-                }, request1);
+                        try
+                        {
+                            var request2 = (HttpWebRequest)responseState.AsyncState;
+                            using HttpWebResponse response = (HttpWebResponse)request2.EndGetResponse(responseState);
+                            // Only 201 Created counts as success.
+                            if (response.StatusCode == HttpStatusCode.Created) { callbackFiledone(true, filename); return; }
+                            callbackFiledone(false, filename);
+                        }
+                        catch { callbackFiledone(false, filename); }
+                    }, request1);
+                }
+                catch { callbackFiledone(false, filename); }
             }, request);
         }
         /// <summary>
@@ -403,7 +427,7 @@ namespace Live_BG
                         try
                         {
                             var request2 = (HttpWebRequest)responseState.AsyncState;
-                            HttpWebResponse response = (HttpWebResponse)request2.EndGetResponse(responseState);
+                            using HttpWebResponse response = (HttpWebResponse)request2.EndGetResponse(responseState);
                             if (response.StatusCode == HttpStatusCode.Created) { callbackFiledone(true, filename); return; }
                             callbackFiledone(false, filename);
                         }
@@ -483,9 +507,9 @@ namespace Live_BG
             public void writeStream(Stream writer, string filesource, string filename)
             {
                 // The store is disposed right after the file is opened. The opened stream is read
-                // afterwards.
+                // afterwards, and closed when this returns.
                 var store = IsolatedStorageFile.GetUserStoreForApplication();
-                var sourceStream = store.OpenFile(filesource, FileMode.Open, FileAccess.Read);
+                using var sourceStream = store.OpenFile(filesource, FileMode.Open, FileAccess.Read);
                 store.Dispose();
 
                 var data = Encoding.UTF8.GetBytes(LiveOS._S(0xd5b) + boundary + LiveOS._S(0xe79));
@@ -551,8 +575,9 @@ namespace Live_BG
                 string jsonresult = e.Result;
                 Token json = Deserialize<Token>(jsonresult);
                 accessToken = json.access_token;
-                // The refresh token written back is the one already held. The refresh_token field
-                // of the response is not stored.
+                // A refresh token in the response replaces the one held; otherwise the held one is
+                // kept.
+                if (!string.IsNullOrEmpty(json.refresh_token)) refreshToken = json.refresh_token;
                 App.settings.setSetting(LiveOS._S(0xbea), refreshToken);
                 callbackConnect(true);
                 return;
