@@ -56,6 +56,16 @@ namespace SkyManager.Tests
         }
 
         [Fact]
+        public void APickedPhotoIsQueuedForTheBackgroundUploadAsAJpeg()
+        {
+            var page = StartMainPage();
+            Phone.Call(page, "pickImage", new System.Windows.Media.Imaging.WriteableBitmap(40, 30));
+            Assert.True(Phone.Printed("Background transfer queued: POST"));
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                Assert.Equal(40, Microsoft.Phone.PictureDecoder.DecodeJpeg(store.OpenFile("/shared/transfers/myfile.txt", System.IO.FileMode.Open)).PixelWidth);
+        }
+
+        [Fact]
         public void PinToStartCreatesTheTileAndItsPicture()
         {
             var page = StartMainPage();
@@ -126,6 +136,10 @@ namespace SkyManager.Tests
             Assert.True(Phone.Run(() => list.ItemsSource.Cast<Thumb>().Count() == 2));
             list.SelectedItem = Item(page, "notes.txt");
             Assert.True(Phone.Printed("Task: web browser https://storage.example/X1%2FHolidays%2Fnotes.txt"));
+            // A page asked beyond the real items comes back empty; it adds nothing and frees the next request.
+            page.GetType().GetField("_Connectting", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(page, true);
+            Phone.Field<Live_BG.SkyDrive._gotFolders>(agent.App.SD, "callbackGotFolders")(new Live_BG.SkyDrive.Directory { data = new System.Collections.Generic.List<Live_BG.SkyDrive.DirItem>() });
+            Assert.False(Phone.Field<bool>(page, "_Connectting"));
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace SkyManager
 
 
         string retURL = "https://graph.facebook.com/oauth/access_token?client_id=" + ProductID +
-                        "&redirect_uri=" + System.Net.HttpUtility.UrlEncode(NextPage) + "&code={0}";
+                        "&redirect_uri=" + System.Net.HttpUtility.UrlEncode(NextPage) + "&client_secret=" + ProductSecret + "&code={0}";
         string pcode = "";
         public Facebook()
         {
@@ -98,6 +98,11 @@ namespace SkyManager
 
 
 
+            }
+            else
+            {
+                MessageBox.Show("Could not sign in to Facebook.");
+                NavigationService.GoBack();
             }
 
 

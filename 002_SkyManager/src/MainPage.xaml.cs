@@ -365,7 +365,7 @@ namespace SkyManager
             agent.App.SD.gotRoot -= bg_downloader;
             if (!string.IsNullOrEmpty(aid))
             {
-                if (tot > 0)
+                if (tot >= 0)
                 {
                     // Remember the root as the folder to reopen at the next start.
                     folderId = lastParentID = aid;
@@ -389,8 +389,9 @@ namespace SkyManager
 
             int start = lastIndex = e.StartIndex;
             int end = e.Count;
-            agent.App.SD.getFolders(folderId, start, end);
+            // Set before the request, so that a reply arriving at once is accepted.
             _Connectting = true;
+            agent.App.SD.getFolders(folderId, start, end);
         }
 
         private void received(Live_BG.SkyDrive.Directory file)
@@ -406,7 +407,7 @@ namespace SkyManager
             }
             // A page that arrives after the user has moved to another folder belongs to the old
             // folder and is dropped. It must not be loaded into the current collection.
-            if (file.data[0].parent_id != folderId)
+            if (file.data.Count > 0 && file.data[0].parent_id != folderId)
                 return;
 
             string parent = tMenu() + folderName + "/";
@@ -434,7 +435,7 @@ namespace SkyManager
                 if (files.type == "photo")
                 {
                     // 1048576 bytes make one MB. For example, 3145728 bytes show as "3 MB".
-                    fsize = files.width + " X " + files.height + " | " + (Math.Round((double)files.size / 1048576, 2)) + " MB | " + files.when_taken.ToString("MM/dd/yyyy hh:mm:ss");
+                    fsize = files.width + " X " + files.height + " | " + (Math.Round((double)files.size / 1048576, 2)) + " MB | " + files.when_taken.ToString("MM/dd/yyyy HH:mm:ss");
                     d.Add(new Thumb
                     {
                         id = files.id,
@@ -449,7 +450,7 @@ namespace SkyManager
                 }
                 else
                 {
-                    fsize = (Math.Round((double)files.size / 1048576, 2)) + " MB | " + files.created_time.ToString("MM/dd/yyyy hh:mm:ss");
+                    fsize = (Math.Round((double)files.size / 1048576, 2)) + " MB | " + files.created_time.ToString("MM/dd/yyyy HH:mm:ss");
                     string thumbnail = files.id;
                     // The link is built from the part of the id after its first "!".
                     int oi = thumbnail.IndexOf("!") + 1;
@@ -469,11 +470,12 @@ namespace SkyManager
 
             // Clear the busy flag before loading, so the control's next ItemsLoading can request
             // the following page.
+            int index = lastIndex;
             _Connectting = false;
 
             var action = Dispatcher.BeginInvoke(() =>
                 {
-                    currentSource.LoadItems(lastIndex, d);
+                    currentSource.LoadItems(index, d);
                     setProgress(false, null);
                 });
             error = false;
@@ -818,7 +820,8 @@ namespace SkyManager
         #region "photo upload"
         private void pick_Completed(object sender, Microsoft.Phone.Tasks.PhotoResult e)
         {
-            this.pickImage(PictureDecoder.DecodeJpeg(e.ChosenPhoto));
+            if (e.TaskResult == Microsoft.Phone.Tasks.TaskResult.OK)
+                this.pickImage(PictureDecoder.DecodeJpeg(e.ChosenPhoto));
         }
 
         /// <summary>
@@ -1170,12 +1173,6 @@ namespace SkyManager
 
             using (IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                IsolatedStorageFileStream stream = isoFile.CreateFile(BACKGROUND_TRANSFER_LOCATION);
-
-                StreamWriter writer = new StreamWriter(stream);
-                writer.WriteLine(BACKGROUND_TRANSFER_LOCATION);
-                writer.Flush();
-                writer.Close();
                 Uri uploadUri = new Uri("https://apis.live.net/v5.0/" + folderId +
                   "/files/myimage.jpg?access_token=" + agent.App.SD.accessToken + "&ps=bg&format=file", UriKind.Absolute);
                 _currentRequest = new BackgroundTransferRequest(uploadUri);
@@ -1219,7 +1216,7 @@ namespace SkyManager
                 buffer.AddRange(Encoding.UTF8.GetBytes("--" + boundary + "\r\n"));
                 if (item.Value is Stream)
                 {
-                    var file = item.Value as MemoryStream;
+                    var file = item.Value as Stream;
                     var fileBytes = new List<byte>();
 
                     string header = string.Empty;
@@ -1233,6 +1230,7 @@ namespace SkyManager
                         fileBytes.AddRange(x.Take(l));
                     }
 
+                    header = header.Insert(header.Length, string.Format("Content-Disposition: form-data; name=\"{0}\"; filename=\"{0}\"\r\n", item.Key));
                     header = header.Insert(header.Length, string.Format("Content-Type: application/octet-stream; name=\"{0}\"", item.Key, boundary));
                     header = header.Insert(header.Length, "\r\nContent-Transfer-Encoding: binary\r\n\r\n");
 
@@ -1343,7 +1341,7 @@ namespace SkyManager
             agent.App.SD.getFolders(null, 0, pageSize);
 
             ApplicationBarMenuItem b = ApplicationBar.MenuItems[2] as ApplicationBarMenuItem;
-            b.Text = "• " + b.Text;
+            if (!b.Text.StartsWith("• ")) b.Text = "• " + b.Text;
 
             (ApplicationBar.Buttons[0] as ApplicationBarIconButton).IsEnabled = !_moving;
             (ApplicationBar.MenuItems[0] as ApplicationBarMenuItem).IsEnabled = !_moving;
