@@ -53,6 +53,11 @@ namespace SkyManager.Tests
             var page = Phone.Page<decide>();
             Assert.Equal("4000x3000像素", Phone.Field<TextBlock>(page, "DimensionsText").Text);
             Assert.Equal("800x600像素", Phone.Field<TextBlock>(page, "ResizedDimensionsText").Text);
+            // Back from the chooser, the page loads again and keeps the result.
+            lock (Host.Output) Host.Output.Clear();
+            page.RaiseLoaded();
+            Phone.RunFor(0.2);
+            Assert.False(Phone.Printed("Task: photo chooser"));
             Assert.Equal(new Point(400, 300), page.getImageSize(400, 300));
             Assert.Equal(new Point(800, 266), page.getImageSize(1500, 500));
         }
@@ -69,6 +74,9 @@ namespace SkyManager.Tests
             var jump = Phone.Field<RadJumpList>(page, "groupJumpList");
             Assert.Equal(new[] { "15.01.2012", "20.03.2012" }, jump.Groups.Select(g => g.Key));
             Assert.Equal(new[] { "15.01.2012", "15.02.2012", "15.03.2012" }, jump.GroupPickerItemsSource.Cast<string>());
+            var tap = jump.TapGroupPickerItem(jump.GroupPickerItemsSource.Cast<string>().First());
+            Assert.False(tap.ClosePicker);
+            Assert.Equal("15.01.2012", ((Telerik.Windows.Data.DataGroup)tap.DataItemToNavigate).Key);
 
             var first = jump.ItemsSource.Cast<photolocal.ImageWrapper>().First();
             first.selected = true;
@@ -78,8 +86,42 @@ namespace SkyManager.Tests
             Assert.True(Phone.Run(() => status.Text == "загружается: 1 (0Mb)"));
             jump.SelectedItem = first;
             Assert.True(Phone.Run(() => Phone.Field<CheckBox>(page, "uploadCheckBox").IsChecked == true));
+
+            // A queued photo whose stored copy is gone shows an empty picture.
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication()) store.DeleteFile(agent.uploadManager.FOLDER + first.name);
+            var copy = new photolocal.ImageWrapper(new MediaLibrary().RootPictureAlbum.Albums.First().Pictures.First(), true, true);
+            bool loaded = false;
+            copy.PropertyChanged += (o, e) => loaded = true;
+            Assert.NotNull(copy.image);
+            Assert.True(Phone.Run(() => loaded));
             first.selected = false;
             Assert.Equal(0, agent.App.uploadManager.count);
+        }
+
+        [Fact]
+        public void AnEmptyAlbumOrNoAlbumAtAllShowsTheMessage()
+        {
+            foreach (var root in new[] { Phone.Pictures("Camera Roll"), Phone.Pictures("Camera Roll") + "/Camera Roll" })
+            {
+                Phone.Clean();
+                Environment.SetEnvironmentVariable("PHONE_PICTURES", root);
+                Phone.Start("/photolocal.xaml");
+                Assert.True(Phone.Printed("MessageBox: Невозможно найти ни одного альбома."));
+            }
+        }
+
+        [Fact]
+        public void ASinglePhotoFromOutsideTheAppIsQueuedAndTheMainScreenOpens()
+        {
+            Phone.Clean();
+            Phone.Pictures("Camera Roll", 64, 48);
+            Phone.Start("/photolocal.xaml?FileId=Camera Roll/IMG_0.jpg");
+            Phone.App.RootFrame.RemoveBackEntry();
+            var page = Phone.Page<photolocal>();
+            Assert.True(Phone.Run(() => Phone.Field<RadSlideView>(page, "slideView").SelectedItem != null));
+            Click(page.ApplicationBar, 0);
+            Assert.True(Phone.Run(() => Phone.Page<MainPage>() != null));
+            Assert.Equal(1, agent.App.uploadManager.count);
         }
 
         [Fact]
@@ -110,7 +152,14 @@ namespace SkyManager.Tests
         {
             Phone.Clean();
             string file = Path.GetTempFileName();
-            Phone.MakeJpeg(file, 2000, 1600);
+            // Blue, with its right half red.
+            using (var picture = new SkiaSharp.SKBitmap(2000, 1600))
+            using (var canvas = new SkiaSharp.SKCanvas(picture))
+            {
+                picture.Erase(SkiaSharp.SKColors.SteelBlue);
+                canvas.DrawRect(1000, 0, 1000, 1600, new SkiaSharp.SKPaint { Color = SkiaSharp.SKColors.Red });
+                File.WriteAllBytes(file, SkiaSharp.SKImage.FromBitmap(picture).Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 90).ToArray());
+            }
             App.PHOTOS.Add(new App.photo { id = "p9", name = "pic.jpg", ImageUri = new Uri(file).AbsoluteUri });
             Phone.Start("/MainPage.xaml");
             Phone.App.RootFrame.Navigate(new Uri("/photo.xaml?id=p9&path=f1", UriKind.Relative));
@@ -132,6 +181,21 @@ namespace SkyManager.Tests
             Click(editor.ApplicationBar, 0);
             Assert.True(Phone.Run(() => image.Source != original));
             Assert.Equal(new[] { 2000, 1600 }, new[] { ((BitmapSource)image.Source).PixelWidth, ((BitmapSource)image.Source).PixelHeight });
+            // Zoomed twice and panned to the lower right, the same on-screen rectangle crops that quarter.
+            original = image.Source;
+            Click(editor.ApplicationBar, 0);
+            crop = Phone.Field<cropper>(editor, "simbacrop");
+            crop.CropRect = new Rect(r.X - r.Width / 8, r.Y - r.Height / 8, r.Width * 1.25, r.Height * 1.25);
+            var pan = (System.Windows.Media.CompositeTransform)image.Image.RenderTransform;
+            pan.ScaleX = pan.ScaleY = 2;
+            pan.TranslateX = -r.Width * 1.25;
+            pan.TranslateY = -r.Height * 1.25;
+            Click(editor.ApplicationBar, 0);
+            Assert.True(Phone.Run(() => image.Source != original));
+            var quarter = ((BitmapSource)image.Source).Bitmap;
+            Assert.Equal(new[] { 1000, 800 }, new[] { quarter.Width, quarter.Height });
+            Assert.True(quarter.GetPixel(100, 400).Red > 200);
+            Assert.Equal(new[] { 1.0, 0, 0 }, new[] { pan.ScaleX, pan.TranslateX, pan.TranslateY });
             Click(editor.ApplicationBar, 1);
             Assert.Equal(0, agent.App.uploadManager.fileStatus("pic.jpg"));
             Assert.Equal(1, agent.App.uploadManager.getQueued(false));
@@ -146,7 +210,7 @@ namespace SkyManager.Tests
             ((ApplicationBarMenuItem)viewer.ApplicationBar.MenuItems[0]).PerformClick();
             Assert.True(Phone.Run(() => Phone.Printed("Picture saved: Saved Pictures/tempimg.jpg")));
             var saved = new MediaLibrary().RootPictureAlbum.Albums.First(a => a.Name == "Saved Pictures").Pictures.Single();
-            Assert.Equal(new[] { 1000, 1000 }, new[] { saved.Width, saved.Height });
+            Assert.Equal(new[] { 1000, 800 }, new[] { saved.Width, saved.Height });
 
             // Edited again, the queued copy is queued once more under its name.
             Click(viewer.ApplicationBar, 0);
@@ -154,6 +218,17 @@ namespace SkyManager.Tests
             Click(Phone.Page<PhotoEditPage>().ApplicationBar, 1);
             Assert.Equal(0, agent.App.uploadManager.fileStatus("pic.jpg"));
             Assert.Equal(1, agent.App.uploadManager.count);
+
+            // Back from the editor, the viewer still takes a further page of photos and a delete's outcome.
+            Phone.App.RootFrame.PressBack();
+            Assert.True(Phone.Run(() => Phone.Page<photo>() != null));
+            Phone.Field<Live_BG.SkyDrive._gotFolders>(agent.App.SD, "callbackGotFolders")(new Live_BG.SkyDrive.Directory { data = new System.Collections.Generic.List<Live_BG.SkyDrive.DirItem> { new Live_BG.SkyDrive.DirItem { id = "p10", name = "more.jpg" } } });
+            Assert.Contains(App.PHOTOS, p => p.id == "p10");
+            var removed = Phone.Field<Live_BG.SkyDrive._result>(agent.App.SD, "callbackRemoved");
+            removed(false);
+            Assert.True(Phone.Run(() => Phone.Printed("MessageBox: Could not delete the photo.")));
+            removed(true);
+            Assert.True(Phone.Run(() => Phone.Page<MainPage>() != null));
         }
 
         [Fact]

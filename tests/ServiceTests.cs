@@ -39,6 +39,10 @@ namespace SkyManager.Tests
             Assert.True(Phone.Printed("Task: share link 'Sky Manager'"));
             var overlay = Phone.Field<Grid>(Phone.Page<about>(), "OverlayGrid");
             Assert.True(Phone.Run(() => overlay.Visibility == Visibility.Visible));
+            // Back from the share sheet, the page loads again and leaves it closed.
+            lock (Host.Output) Host.Output.Clear();
+            Phone.Page<about>().RaiseLoaded();
+            Assert.False(Phone.Printed("Task: share link"));
         }
 
         [Fact]
@@ -73,6 +77,15 @@ namespace SkyManager.Tests
             Assert.False(Host.Exited);
             Assert.False(LicenseManager.hasLicense());
             Assert.NotEqual(2, LicenseManager.fd[2]);
+
+            // Enter in the address box opens its secure address as it is, and passes over text that is no address.
+            var box = Phone.Field<TextBox>(page, "UrlTextBox");
+            box.Text = "https://www.paypal.com/";
+            box.PerformKeyDown(System.Windows.Input.Key.Enter);
+            Assert.Equal("https://www.paypal.com/", box.Text);
+            box.Text = "no address";
+            box.PerformKeyDown(System.Windows.Input.Key.Enter);
+            Assert.False(Host.Exited);
         }
 
         [Fact]

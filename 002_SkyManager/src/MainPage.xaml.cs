@@ -1141,7 +1141,7 @@ namespace SkyManager
             #region save bmp to stream
 
             MemoryStream save = new MemoryStream();
-            image.SaveJpeg(save, image.PixelWidth, image.PixelHeight, 0, -1);
+            image.SaveJpeg(save, image.PixelWidth, image.PixelHeight, 0, 90);
             long lengtho = save.Seek(0, System.IO.SeekOrigin.Begin);
             Byte[] buffer = new Byte[save.Length];
             int read = save.Read(buffer, 0, buffer.Length);
@@ -1449,7 +1449,7 @@ namespace SkyManager
                         // storage. The file is named after the item, so two items with the same
                         // name share one image file.
                         IsolatedStorageFileStream writeFile = badges.CreateFile("Shared/ShellContent/" + _item.name + ".jpg");
-                        _tileImage.SaveJpeg(writeFile, 173, 173, 0, -1);
+                        _tileImage.SaveJpeg(writeFile, 173, 173, 0, 90);
                         writeFile.Close();
                         // Clearing ok sends the finished bitmap on to tile creation below. A
                         // failed load (false) also creates the tile, using whatever image file

@@ -156,10 +156,13 @@ namespace SkyManager
             if (e.Key == System.Windows.Input.Key.Enter)
             {
                 //auto-insert
-                if (!this.UrlTextBox.Text.StartsWith("http://"))
+                if (!this.UrlTextBox.Text.StartsWith("http://") && !this.UrlTextBox.Text.StartsWith("https://"))
                     this.UrlTextBox.Text = "http://" + this.UrlTextBox.Text;
 
-                this.PaymentBrowser.Navigate(new Uri(this.UrlTextBox.Text));
+                // Text that makes no address is left in the box and not opened.
+                Uri address;
+                if (Uri.TryCreate(this.UrlTextBox.Text, UriKind.Absolute, out address))
+                    this.PaymentBrowser.Navigate(address);
 
                 this.Focus();
             }

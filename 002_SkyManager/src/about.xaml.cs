@@ -98,11 +98,12 @@ namespace SkyManager
             }
 
             // Only whether a "share" query key is present matters; its value is ignored, and with
-            // it the page opens the share sheet and skips loading the updates browser.
+            // it the page opens the share sheet once and skips loading the updates browser.
             string _free;
             bool gotFree = this.NavigationContext.QueryString.TryGetValue("share", out _free);
             if (_free != null)
             {
+                this.NavigationContext.QueryString.Remove("share");
                 this.share_Click(null, null);
                 return;
             }

@@ -34,6 +34,8 @@ namespace SkyManager
             // The calling page must pass "width" in the query string; Convert.ToInt32 throws when
             // the text is not a number.
             wt = Convert.ToInt32(NavigationContext.QueryString["width"]);
+            // The chooser opens by itself only on the first load, not again on the return from it.
+            Loaded -= decide_Loaded;
             btnPick_Click(null, null);
         }
 
@@ -66,7 +68,7 @@ namespace SkyManager
                 MemoryStream sm = new MemoryStream();
                 // The image is encoded only to measure the size of the resized JPEG; quality -1
                 // and the stream is then discarded.
-                ss.SaveJpeg(sm, (int)size.X, (int)size.Y, 0, -1);
+                ss.SaveJpeg(sm, (int)size.X, (int)size.Y, 0, 90);
                 ResizedImage.Source = ss;
                 ResizedSizeText.Text = Math.Round(sm.Length / (1024 * 1024 * 1.0), 2).ToString("0.00") + "MB";
                 ResizedDimensionsText.Text = size.X + "x" + size.Y + "像素";

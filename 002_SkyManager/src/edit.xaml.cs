@@ -266,11 +266,11 @@ namespace SkyManager
                         double l = (image.ActualWidth / (photoViewer.Source as BitmapSource).PixelWidth) * tr.ScaleX;
 
 
-                        // The crop rectangle is in host-grid coordinates. The image offset is
-                        // removed, the result is divided by the scale to get source pixels, and
-                        // then the pan translation is subtracted.
-                        double x = ((simbacrop.CropRect.Left - offsetX) / l) - tr.TranslateX;
-                        double y = ((simbacrop.CropRect.Top - offsetY) / l) - tr.TranslateY;
+                        // The crop rectangle is in host-grid coordinates. The image offset and the
+                        // pan translation, both on screen, are removed, and the result is divided
+                        // by the scale to get source pixels.
+                        double x = (simbacrop.CropRect.Left - offsetX - tr.TranslateX) / l;
+                        double y = (simbacrop.CropRect.Top - offsetY - tr.TranslateY) / l;
 
 
                         double width = simbacrop.CropRect.Width / l;
@@ -282,9 +282,9 @@ namespace SkyManager
 
 
                          MemoryStream stream = new MemoryStream();
-                         // Encodes at the cropped size with JPEG quality 0. The stream is rewound
+                         // Encodes at the cropped size with JPEG quality 90. The stream is rewound
                          // so that SetSource reads it from the start.
-                         editorimage.SaveJpeg(stream, (int)width, (int)height, 0, -1);  
+                         editorimage.SaveJpeg(stream, (int)width, (int)height, 0, 90);  
                          stream.Seek(0, SeekOrigin.Begin);
                          BitmapImage andozei = new BitmapImage();
                          andozei.SetSource(stream);
@@ -293,10 +293,12 @@ namespace SkyManager
                         
 
                         photoViewer.Source = andozei;
-                        // The new bitmap is the cropped region, so the zoom is reset to show it at
-                        // its base size.
+                        // The new bitmap is the cropped region, so the zoom and pan are reset to
+                        // show it at its base size and place.
                         tr.ScaleX = 1;
                         tr.ScaleY = 1;
+                        tr.TranslateX = 0;
+                        tr.TranslateY = 0;
 
 
                         (ApplicationBar.Buttons[1] as ApplicationBarIconButton).IsEnabled = true;

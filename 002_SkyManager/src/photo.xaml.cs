@@ -92,8 +92,13 @@ namespace SkyManager
 
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            agent.App.SD.gotFolders -= new SkyDrive._gotFolders(SD_gotFolders);
-            agent.App.SD.removed -= new SkyDrive._result(SD_removed);
+            // The page keeps its handlers while another page (the editor) is over it, and drops
+            // them when it is left for good.
+            if (e.NavigationMode == NavigationMode.Back)
+            {
+                agent.App.SD.gotFolders -= new SkyDrive._gotFolders(SD_gotFolders);
+                agent.App.SD.removed -= new SkyDrive._result(SD_removed);
+            }
             base.OnNavigatedFrom(e);
         }
 
@@ -102,7 +107,8 @@ namespace SkyManager
             this.Dispatcher.BeginInvoke(() =>
                 {
 
-                    NavigationService.RemoveBackEntry();
+                    if (success) NavigationService.GoBack();
+                    else MessageBox.Show("Could not delete the photo.");
                 });
 
         }
@@ -181,17 +187,19 @@ namespace SkyManager
                         BitmapImage source = new BitmapImage();
                         source.SetSource(e.Result);
                         WriteableBitmap newImage = new WriteableBitmap(source);
+                        e.Result.Close();
 
                         if (resizes && (newImage.PixelHeight * newImage.PixelWidth > 3000000))
                         {
-                            newImage = newImage.Resize(1000, 1000, WriteableBitmapExtensions.Interpolation.Bilinear);
+                            double scale = 1000.0 / Math.Max(newImage.PixelWidth, newImage.PixelHeight);
+                            newImage = newImage.Resize((int)(newImage.PixelWidth * scale), (int)(newImage.PixelHeight * scale), WriteableBitmapExtensions.Interpolation.Bilinear);
 
                         }
                         if (isf.FileExists("/Shared/ShellContent/tempimg.jpg") == true)
                             isf.DeleteFile("/Shared/ShellContent/tempimg.jpg");
 
 
-                        IsolatedStorageFileStream isfs = isf.CreateFile("/Shared/ShellContent/tempimg.jpg");
+                        using IsolatedStorageFileStream isfs = isf.CreateFile("/Shared/ShellContent/tempimg.jpg");
 
                         newImage.SaveJpeg(isfs, newImage.PixelWidth, newImage.PixelHeight, 0, 90);
 

@@ -55,7 +55,7 @@ namespace SkyManager
 					// the thumbnail's real size.
 					WriteableBitmap bi = new WriteableBitmap(100, 100);
 					
-					bi.SetSource(_picture.GetThumbnail());
+					using (Stream thumbnail = _picture.GetThumbnail()) bi.SetSource(thumbnail);
 					return bi;
 				}
 			}
@@ -169,22 +169,20 @@ namespace SkyManager
 					{
 						using (IsolatedStorageFile SD = IsolatedStorageFile.GetUserStoreForApplication())
 						{
-							using (IsolatedStorageFileStream src = SD.OpenFile(agent.uploadManager.FOLDER + _picture.Name, FileMode.Open, FileAccess.Read))
+							try
 							{
-								try
-								{
-									// A missing or undecodable stored copy leaves the empty bitmap
-									// in place rather than failing the dispatcher callback.
+								// A missing or undecodable stored copy leaves the empty bitmap
+								// in place rather than failing the dispatcher callback.
+								using (IsolatedStorageFileStream src = SD.OpenFile(agent.uploadManager.FOLDER + _picture.Name, FileMode.Open, FileAccess.Read))
 									bi.SetSource(src);
-								}
-								catch {}
 							}
+							catch {}
 
 						}
 					}
 					else
 					{
-						bi.SetSource(_picture.GetImage());
+						using (Stream original = _picture.GetImage()) bi.SetSource(original);
 					}
 					_image = new WeakReference(bi);
 					OnPropertyChanged("image");
@@ -268,11 +266,10 @@ namespace SkyManager
 				if (PhoneCameraAlbum == null)
 				{
 				    // When the preferred album is absent, the album with the most pictures is
-				    // used. First throws if the library has no albums at all, so the null branch
-				    // below is reached only if that call returns.
-				    PhoneCameraAlbum = _library.RootPictureAlbum.Albums.OrderByDescending(album => album.Pictures.Count).First();
+				    // used; a library with no albums at all leaves it null.
+				    PhoneCameraAlbum = _library.RootPictureAlbum.Albums.OrderByDescending(album => album.Pictures.Count).FirstOrDefault();
 				}
-                if (PhoneCameraAlbum != null)
+                if (PhoneCameraAlbum != null && PhoneCameraAlbum.Pictures.Count > 0)
 				{
 					foreach(Picture picture in PhoneCameraAlbum.Pictures)
 					{
@@ -335,7 +332,7 @@ namespace SkyManager
 			DataGroup tapItem = null;
 			foreach (DataGroup gr in groupJumpList.Groups)
             {
-		    	if (gr.Key == e.DataItemToNavigate)
+		    	if (Equals(gr.Key, e.DataItemToNavigate))
 		        	{
 		        		tapItem = gr;
 		        		break;
@@ -393,9 +390,9 @@ namespace SkyManager
             }
             else
             {
-                // This page must always have a page to return to; reaching it as the first page is
-                // treated as an error.
-                throw new Exception("цикл навигации");
+                // Opened as the first page (for one photo from outside the app), the main screen
+                // is opened instead.
+                NavigationService.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
             }
 		}
 		private void PhoneApplicationPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
@@ -606,7 +603,7 @@ namespace SkyManager
         private void btnProp_Click(object sender, EventArgs e)
         {
             cr.LockAspect = !cr.LockAspect;
-			(ApplicationBar.Buttons[1] as ApplicationBarIconButton).IconUri = new System.Uri("/icons/appbar.crop" + (cr.LockAspect ? ".ar" : "") + ".rest.png", System.UriKind.Relative);
+			(ApplicationBar.Buttons[0] as ApplicationBarIconButton).IconUri = new System.Uri("/icons/appbar.crop" + (cr.LockAspect ? ".ar" : "") + ".rest.png", System.UriKind.Relative);
         }
 		void Bind()
 		{
@@ -638,25 +635,27 @@ namespace SkyManager
             // gives 0.24.
             fScale = (piCur.ActualWidth / pi.Width) * ct.ScaleX;
             
-            // Crop left edge in source pixels: strip the margin, divide by the scale, then undo
-            // the pan offset.
-            double ol_x = (cr.CropRect.Left - marginX)  / fScale - ct.TranslateX;
-            double ol_y = (cr.CropRect.Top - marginY) / fScale - ct.TranslateY;
+            // Crop left edge in source pixels: strip the margin and the pan offset, both on
+            // screen, then divide by the scale.
+            double ol_x = (cr.CropRect.Left - marginX - ct.TranslateX) / fScale;
+            double ol_y = (cr.CropRect.Top - marginY - ct.TranslateY) / fScale;
             double ol_width = cr.CropRect.Width / fScale;
             double ol_height = cr.CropRect.Height / fScale;
             WriteableBitmap ol = pi.RAW;
             ol = ol.Crop(new Rect(ol_x, ol_y, ol_width, ol_height));
             jpeg = new MemoryStream();
-            // Quality 0 here is passed straight to SaveJpeg; the stream keeps the cropped result
-            // for process() in single mode.
-            ol.SaveJpeg(jpeg, (int)ol_width, (int)ol_height, 0, -1);
+            // Saved at JPEG quality 90; the stream keeps the cropped result for process() in
+            // single mode.
+            ol.SaveJpeg(jpeg, (int)ol_width, (int)ol_height, 0, 90);
             jpeg.Seek(0, SeekOrigin.Begin);
             BitmapImage bi = new BitmapImage();
             bi.SetSource(jpeg);
             (slideView.SelectedItem as ImageWrapper).image = bi;
-            // The zoom is reset because the preview now shows only the cropped area.
+            // The zoom and pan are reset because the preview now shows only the cropped area.
             ct.ScaleX = 1.0;
             ct.ScaleY = 1.0;
+            ct.TranslateX = 0;
+            ct.TranslateY = 0;
             if (bState > 0)
             {
                 string folderId = App.currentSDfolderId;

@@ -72,10 +72,9 @@ namespace SkyManager
                     if (ep.TotalSeconds > 0)
                     {
                         int threads = Convert.ToInt32(agent.App.settings.getSetting("threads", "1"));
-                        // The whole-upload figure is the elapsed seconds divided by the thread
-                        // count, and the first-part figure is the same span in minutes. For
-                        // example, 600 s at 4 threads shows 10m and 150s.
-                        timeText.Text = string.Format("File upload started on {0} @ {1} threads\nFirst part took: {2}m\nEntire upload took: {3}s", start.ToString("MMM-dd HH:mm:ss"), threads, Math.Round(ep.TotalMinutes, 1), Math.Round(ep.TotalSeconds / threads));
+                        // The whole-upload figure is the elapsed seconds, and the first-part figure
+                        // is the same span in minutes. For example, 600 s shows 10m and 600s.
+                        timeText.Text = string.Format("File upload started on {0} @ {1} threads\nFirst part took: {2}m\nEntire upload took: {3}s", start.ToString("MMM-dd HH:mm:ss"), threads, Math.Round(ep.TotalMinutes, 1), Math.Round(ep.TotalSeconds));
                     }
 
                 }
@@ -248,9 +247,9 @@ namespace SkyManager
                 MediaLibrary m = new MediaLibrary();
 
                 var album = m.RootPictureAlbum.Albums.FirstOrDefault(pa => pa.Name == agent.App.settings.getSetting("camFolder", "skydrive"));
-                // Falls back to the album with the most pictures; First throws if the library has
-                // no albums at all.
-                if (album == null) album = m.RootPictureAlbum.Albums.OrderByDescending(pa => pa.Pictures.Count).First();
+                // Falls back to the album with the most pictures, or none if the library has no
+                // albums at all.
+                if (album == null) album = m.RootPictureAlbum.Albums.OrderByDescending(pa => pa.Pictures.Count).FirstOrDefault();
                 if (album != null)
                 {
                     long fileSize = 0;
@@ -258,7 +257,7 @@ namespace SkyManager
                     {
                         // Each picture's image stream is opened to measure its size, on the UI
                         // thread, so large albums stall the page.
-                        fileSize += photo.GetImage().Length;
+                        using (var image = photo.GetImage()) fileSize += image.Length;
                     }
 
                     pendingInfoText.Text = string.Format("Focused on this album:\n{0} files - {1}MB\n\n", album.Pictures.Count, Math.Round((fileSize / 1048576.0), 2));
