@@ -79,6 +79,7 @@ namespace SkyManager.Tests
             Assert.NotEqual(2, LicenseManager.fd[2]);
 
             // Enter in the address box opens its secure address as it is, and passes over text that is no address.
+            browser.PageText = "<html></html>";
             var box = Phone.Field<TextBox>(page, "UrlTextBox");
             box.Text = "https://www.paypal.com/";
             box.PerformKeyDown(System.Windows.Input.Key.Enter);

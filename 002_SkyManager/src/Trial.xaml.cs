@@ -77,6 +77,8 @@ namespace SkyManager
 
             appcli.getotherCompleted += delegate(object s, SkyManager.ws.getotherCompletedEventArgs f)
             {
+                // With no reply from the service, the page shows no other apps.
+                if (f.Error != null) return;
 
 
                 foreach (string val in f.Result)

@@ -61,7 +61,7 @@ namespace SkyManager
             service.getotherCompleted += delegate(object sender, getotherCompletedEventArgs e)
             {
                 // Any failure, including a service error rethrown by e.Result or a row with fewer
-                // than three fields, is swallowed and the loading bar keeps spinning.
+                // than three fields, stops the loading bar with the list as far as it was read.
                 try
                 {
                     foreach (string val in e.Result)
@@ -73,7 +73,7 @@ namespace SkyManager
                     LoadingBar.Visibility = Visibility.Collapsed;
                     LoadingBar.IsIndeterminate = false;
                 }
-                catch { }
+                catch { LoadingBar.Visibility = Visibility.Collapsed; LoadingBar.IsIndeterminate = false; }
             };
         }
 

@@ -190,7 +190,7 @@ namespace SkyManager
             previousX += deltaX;
             height += deltaY;
 
-            if (ShadeRight.Points[3].X - CropHole.Points[2].X <= zoom_limit || CropHole.Points[2].Y - CropHole.Points[1].Y <= zoom_limit)
+            if (width <= zoom_limit || height <= zoom_limit)
             {
                 if(bProp)
                     ratio = 1 / ratio;
@@ -243,7 +243,7 @@ namespace SkyManager
             width += deltaX;
             height += deltaY;
 
-            if (ShadeRight.Points[3].X - CropHole.Points[2].X <= zoom_limit || ShadeRight.Points[3].Y - ShadeRight.Points[0].Y <= zoom_limit)
+            if (width <= zoom_limit || height <= zoom_limit)
             {
                 if(bProp)
                     ratio = 1 / ratio;
@@ -297,7 +297,7 @@ namespace SkyManager
             previousY += deltaY;
             height -= deltaY;
 
-            if (ShadeRight.Points[0].X - CropHole.Points[1].X <= zoom_limit || CropHole.Points[2].Y - CropHole.Points[1].Y <= zoom_limit)
+            if (width <= zoom_limit || height <= zoom_limit)
             {
                 if(bProp)
                     ratio = 1 / ratio;
@@ -351,7 +351,7 @@ namespace SkyManager
             previousY += deltaY;
             height += -deltaY;
 
-            if (ShadeRight.Points[0].X - CropHole.Points[1].X <= zoom_limit || ShadeRight.Points[3].Y - ShadeRight.Points[0].Y <= zoom_limit)
+            if (width <= zoom_limit || height <= zoom_limit)
             {
                 if(bProp)
                     ratio = 1 / ratio;
