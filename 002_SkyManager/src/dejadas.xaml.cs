@@ -14,8 +14,8 @@ namespace SkyManager
             InitializeComponent();
             MediaLibrary m = new MediaLibrary();
             var album = m.RootPictureAlbum.Albums.FirstOrDefault(pa => pa.Name == agent.App.settings.getSetting("camFolder", "skydrive"));
-            if (album == null) album = m.RootPictureAlbum.Albums.OrderByDescending(pa => pa.Pictures.Count).First();
-            FileList.ItemsSource = album.Pictures.Select(p => p.Name).Where(n => !agent.App.uploadManager.LOG.ContainsKey(n)).ToList();
+            if (album == null) album = m.RootPictureAlbum.Albums.OrderByDescending(pa => pa.Pictures.Count).FirstOrDefault();
+            if (album != null) FileList.ItemsSource = album.Pictures.Select(p => p.Name).Where(n => !agent.App.uploadManager.LOG.ContainsKey(n)).ToList();
         }
     }
 }
