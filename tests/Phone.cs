@@ -95,11 +95,14 @@ namespace SkyManager.Tests
             return root;
         }
 
+        /// <summary>A blue JPEG with its right half red, so that a crop shows which part it took.</summary>
         public static void MakeJpeg(string path, int width, int height)
         {
             using (var bitmap = new SkiaSharp.SKBitmap(width, height))
+            using (var canvas = new SkiaSharp.SKCanvas(bitmap))
             {
                 bitmap.Erase(SkiaSharp.SKColors.SteelBlue);
+                canvas.DrawRect(width / 2, 0, width - width / 2, height, new SkiaSharp.SKPaint { Color = SkiaSharp.SKColors.Red });
                 using (var data = SkiaSharp.SKImage.FromBitmap(bitmap).Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 80))
                 using (var f = File.Create(path)) data.SaveTo(f);
             }

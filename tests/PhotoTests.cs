@@ -37,6 +37,15 @@ namespace SkyManager.Tests
             Assert.Equal("1024", agent.App.settings.getSetting("maxPictureSize"));
             Assert.Equal(800, agent.App.Width);
             agent.App.Width = -1;
+
+            // A saved album that is gone from the library stays saved.
+            agent.App.settings.setSetting("camFolder", "Gone");
+            ((ApplicationBarMenuItem)Phone.Page<MainPage>().ApplicationBar.MenuItems[4]).PerformClick();
+            Assert.True(Phone.Run(() => Phone.Page<settings>() != null));
+            Click(Phone.Page<settings>().ApplicationBar, 0);
+            Assert.True(Phone.Run(() => Phone.Page<MainPage>() != null));
+            Assert.Equal("Gone", agent.App.settings.getSetting("camFolder"));
+            agent.App.Width = -1;
         }
 
         [Fact]
@@ -134,10 +143,25 @@ namespace SkyManager.Tests
             var picture = Phone.Field<RadJumpList>(page, "groupJumpList").ItemsSource.Cast<photolocal.ImageWrapper>().First();
             Phone.Field<RadJumpList>(page, "groupJumpList").SelectedItem = picture;
             Assert.True(Phone.Run(() => Phone.Field<RadSlideView>(page, "slideView").SelectedItem == picture));
+            var shown = (PanAndZoomImage)Phone.Field<RadSlideView>(page, "slideView").SelectedItemContainer.Content;
+            Assert.True(Phone.Run(() => ((BitmapSource)shown.Source).PixelWidth == 640));
             Click(page.ApplicationBar, 1);
-            Assert.NotNull(Phone.Field<cropper>(page, "cr"));
+            // The whole picture on screen, zoomed twice and panned to the lower right: that quarter is queued.
+            var crop = Phone.Field<cropper>(page, "cr");
+            var r = crop.CropRect;
+            crop.CropRect = new Rect(r.X - r.Width / 8, r.Y - r.Height / 8, r.Width * 1.25, r.Height * 1.25);
+            var pan = (System.Windows.Media.CompositeTransform)shown.Image.RenderTransform;
+            pan.ScaleX = pan.ScaleY = 2;
+            pan.TranslateX = -r.Width * 1.25;
+            pan.TranslateY = -r.Height * 1.25;
             Click(page.ApplicationBar, 1);
             Assert.True(Phone.Run(() => agent.App.uploadManager.fileStatus("IMG_0.jpg") == 0));
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                var quarter = Microsoft.Phone.PictureDecoder.DecodeJpeg(store.OpenFile(agent.uploadManager.FOLDER + "IMG_0.jpg", FileMode.Open));
+                Assert.Equal(new[] { 320, 240 }, new[] { quarter.PixelWidth, quarter.PixelHeight });
+                Assert.True(quarter.Bitmap.GetPixel(20, 120).Red > 200);
+            }
             Assert.True(Phone.Field<CheckBox>(page, "uploadCheckBox").IsChecked);
             Assert.Equal(1, agent.App.uploadManager.getQueued(true));
 
@@ -152,14 +176,7 @@ namespace SkyManager.Tests
         {
             Phone.Clean();
             string file = Path.GetTempFileName();
-            // Blue, with its right half red.
-            using (var picture = new SkiaSharp.SKBitmap(2000, 1600))
-            using (var canvas = new SkiaSharp.SKCanvas(picture))
-            {
-                picture.Erase(SkiaSharp.SKColors.SteelBlue);
-                canvas.DrawRect(1000, 0, 1000, 1600, new SkiaSharp.SKPaint { Color = SkiaSharp.SKColors.Red });
-                File.WriteAllBytes(file, SkiaSharp.SKImage.FromBitmap(picture).Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 90).ToArray());
-            }
+            Phone.MakeJpeg(file, 2000, 1600);
             App.PHOTOS.Add(new App.photo { id = "p9", name = "pic.jpg", ImageUri = new Uri(file).AbsoluteUri });
             Phone.Start("/MainPage.xaml");
             Phone.App.RootFrame.Navigate(new Uri("/photo.xaml?id=p9&path=f1", UriKind.Relative));
