@@ -1,13 +1,11 @@
-namespace SkyManager {using System.ComponentModel;public class Thumb: INotifyPropertyChanged {public string id,type,link;private PropertyChangedEventHandler PropertyChanged_; private string name_;private System.Uri src_;private string size_;private string count_;
+namespace SkyManager {using System.ComponentModel;public class Thumb: INotifyPropertyChanged {public string id,type,link;private string name_;private System.Uri src_;private string size_;private string count_;
 public Thumb() {}
-private void Changed(string property) {PropertyChangedEventHandler handler=PropertyChanged_;if(handler!=null)handler(this,new PropertyChangedEventArgs(property));}
+private void Changed(string property) {PropertyChangedEventHandler handler=PropertyChanged;if(handler!=null)handler(this,new PropertyChangedEventArgs(property));}
 public string name{get{return name_;}set {name_=value;Changed("name");}}
 public System.Uri src{get{return src_;}set{src_=value;Changed("src");}}
 public string size{get{return size_;}set{size_=value;Changed("size");}}
 public string count{get{return count_;}set{count_=value;Changed("count");}}
-public event PropertyChangedEventHandler PropertyChanged {add {PropertyChangedEventHandler event_;PropertyChangedEventHandler event_2=this.PropertyChanged_;do{event_=event_2;PropertyChangedEventHandler event_3 =(PropertyChangedEventHandler) System.Delegate.Combine(event_,value);event_2=System.Threading.Interlocked.CompareExchange(ref this.PropertyChanged_,event_3,event_);
-}while(!ReferenceEquals(event_2,event_));}remove {PropertyChangedEventHandler event_;PropertyChangedEventHandler event_2=this.PropertyChanged_;do{event_=event_2;PropertyChangedEventHandler event_3 =(PropertyChangedEventHandler) System.Delegate.Remove(event_,value);event_2=System.Threading.Interlocked.CompareExchange(ref this.PropertyChanged_,event_3,event_);
-}while(!ReferenceEquals(event_2,event_));}}
+public event PropertyChangedEventHandler PropertyChanged;
 }}namespace SkyManager.ws{using System.CodeDom.Compiler;using System.ServiceModel;using System.Diagnostics;using System.ComponentModel;using System.Runtime.Serialization;
 
 [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
