@@ -131,15 +131,15 @@ namespace SkyManager.Tests
                 "{\"id\":\"folder.abc!X1!202\",\"name\":\"2012\",\"type\":\"folder\",\"count\":0,\"parent_id\":\"f1\"}," +
                 "{\"id\":\"file.abc!X1!203\",\"name\":\"notes.txt\",\"type\":\"file\",\"size\":2048,\"parent_id\":\"f1\"}]}");
             // The page's request flag is set as OnSessions_ItemsLoading sets it; the reply comes through the client's callback.
-            page.GetType().GetField("_Connectting", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(page, true);
+            page.GetType().GetField("_requesting", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(page, true);
             Phone.Field<Live_BG.SkyDrive._gotFolders>(agent.App.SD, "callbackGotFolders")(reply);
             Assert.True(Phone.Run(() => list.ItemsSource.Cast<Thumb>().Count() == 2));
             list.SelectedItem = Item(page, "notes.txt");
             Assert.True(Phone.Printed("Task: web browser https://storage.example/X1%2FHolidays%2Fnotes.txt"));
             // A page asked beyond the real items comes back empty; it adds nothing and frees the next request.
-            page.GetType().GetField("_Connectting", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(page, true);
+            page.GetType().GetField("_requesting", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(page, true);
             Phone.Field<Live_BG.SkyDrive._gotFolders>(agent.App.SD, "callbackGotFolders")(new Live_BG.SkyDrive.Directory { data = new System.Collections.Generic.List<Live_BG.SkyDrive.DirItem>() });
-            Assert.False(Phone.Field<bool>(page, "_Connectting"));
+            Assert.False(Phone.Field<bool>(page, "_requesting"));
         }
 
         [Fact]

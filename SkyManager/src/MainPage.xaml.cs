@@ -30,8 +30,8 @@ namespace SkyManager
         string folderName = "SkyManager";
         string BASE = "https://storage.example/";
         VirtualizingDataCollection currentSource;
-        bool _moving;
-        bool _Connectting;
+        bool _shared;
+        bool _requesting;
         int mode = 0; // 0: normal; 1:move; 2:copysave
         bool _error = false;
         int lastIndex = 0;
@@ -69,14 +69,14 @@ namespace SkyManager
                 // no request marked busy.
                 if (_error)
                 {
-                    _Connectting = false;
+                    _requesting = false;
                     lastIndex = 0;
                 }
             }
         }
         #endregion
 
-        Thumb delItem;
+        Thumb pressedItem;
 
         BackgroundTransferRequest _currentRequest;
         public MainPage()
@@ -202,7 +202,7 @@ namespace SkyManager
                 // pixel tiles that also show the name.
                 photoList.ItemTemplate = Resources[count > 12 ? "fresh" : "fresh2"] as DataTemplate;
                 // The shared listing has no loading placeholders.
-                photoList.ItemLoadingTemplate = _moving ? null : (Resources[count > 12 ? "loadFresh" : "loadFresh2"] as DataTemplate);
+                photoList.ItemLoadingTemplate = _shared ? null : (Resources[count > 12 ? "loadFresh" : "loadFresh2"] as DataTemplate);
             }
         }
 
@@ -227,12 +227,12 @@ namespace SkyManager
                 return;
 
             string data;
-            bool containsId = NavigationContext.QueryString.TryGetValue("ID", out data);
+            NavigationContext.QueryString.TryGetValue("ID", out data);
 
             if (data != null)
             {
                 string typ;
-                bool containsType = NavigationContext.QueryString.TryGetValue("type", out typ);
+                NavigationContext.QueryString.TryGetValue("type", out typ);
                 // An empty type means a photo.
                 if (typ.Length == 0) typ = null;
                 if (typ == "folder" || typ == "album")
@@ -246,9 +246,9 @@ namespace SkyManager
                 else
                 {
                     string link;
-                    bool containsLink = NavigationContext.QueryString.TryGetValue("link", out link);
+                    NavigationContext.QueryString.TryGetValue("link", out link);
                     string src;
-                    bool containsSrc = NavigationContext.QueryString.TryGetValue("src", out src);
+                    NavigationContext.QueryString.TryGetValue("src", out src);
                     // Opening a photo from a tile needs a connection of its own and a one-item
                     // photo list for the viewer.
                     if (typ == null)
@@ -279,7 +279,7 @@ namespace SkyManager
 
             // The "delete" key opens the save-to-folder mode (mode 2), not a delete.
             if (NavigationContext.QueryString.Keys.Contains("delete"))
-                deleteThumb(true, false);
+                setPickMode(true, false);
         }
 
         private void downloadRoot()
@@ -288,7 +288,7 @@ namespace SkyManager
             agent.App.SD = new Live_BG.SkyDrive();
             agent.App.SD.connected += download;
             agent.App.SD.gotFolders += received;
-            agent.App.SD.removed += deleteThumb;
+            agent.App.SD.removed += onRemoved;
             agent.App.SD.moved += onMoved;
             agent.App.SD.Connect();
         }
@@ -335,7 +335,7 @@ namespace SkyManager
                 });
                 // Set the busy flag before fetching. Binding the new collection triggers
                 // ItemsLoading, and that would otherwise request page 0 a second time.
-                _Connectting = true;
+                _requesting = true;
                 agent.App.SD.getFolders(aid, 0, pageSize);
             }
         }
@@ -385,32 +385,32 @@ namespace SkyManager
         {
             // Only one page request runs at a time. A range asked for while another is in flight
             // is not queued; it is not fetched until the control asks again.
-            if (_Connectting) return;
+            if (_requesting) return;
 
             int start = lastIndex = e.StartIndex;
             int end = e.Count;
             // Set before the request, so that a reply arriving at once is accepted.
-            _Connectting = true;
+            _requesting = true;
             agent.App.SD.getFolders(folderId, start, end);
         }
 
-        private void received(Live_BG.SkyDrive.Directory file)
+        private void received(Live_BG.SkyDrive.Directory page)
         {
 
             // Only accept a reply while a request is outstanding. Replies that arrive after a
             // navigation reset this flag are ignored.
-            if (!_Connectting) return;
-            if (file == null)
+            if (!_requesting) return;
+            if (page == null)
             {
                 error = true;
                 return;
             }
             // A page that arrives after the user has moved to another folder belongs to the old
             // folder and is dropped. It must not be loaded into the current collection.
-            if (file.data.Count > 0 && file.data[0].parent_id != folderId)
+            if (page.data.Count > 0 && page.data[0].parent_id != folderId)
                 return;
 
-            string parent = tMenu() + folderName + "/";
+            string parent = folderPath() + folderName + "/";
             // A first page (index 0) starts a new photo list for the viewer. Later pages append to
             // it.
             if (lastIndex == 0)
@@ -418,7 +418,7 @@ namespace SkyManager
                 App.PHOTOS = new System.Collections.ObjectModel.ObservableCollection<App.photo>();
             }
             ObservableCollection<Thumb> d = new ObservableCollection<Thumb>();
-            foreach (Live_BG.SkyDrive.DirItem f in from item in file.data
+            foreach (Live_BG.SkyDrive.DirItem f in from item in page.data
                                                    where item.type == "folder" || item.type == "album"
                                                    orderby item.name
                                                    select item)
@@ -426,7 +426,7 @@ namespace SkyManager
                 string fc = f.count + " items";
                 d.Add(new Thumb { id = f.id, name = f.name, count = f.count.ToString(), size = fc, type = f.type });
             }
-            foreach (Live_BG.SkyDrive.DirItem files in from item in file.data
+            foreach (Live_BG.SkyDrive.DirItem files in from item in page.data
                                                         where item.type != "folder" && item.type != "album"
                                                         orderby item.when_taken
                                                         select item)
@@ -451,11 +451,11 @@ namespace SkyManager
                 else
                 {
                     fsize = (Math.Round((double)files.size / 1048576, 2)) + " MB | " + files.created_time.ToString("MM/dd/yyyy HH:mm:ss");
-                    string thumbnail = files.id;
+                    string linkId = files.id;
                     // The link is built from the part of the id after its first "!".
-                    int oi = thumbnail.IndexOf("!") + 1;
-                    thumbnail = thumbnail.Substring(oi);
-                    thumbnail = thumbnail.Substring(0, thumbnail.IndexOf("!"));
+                    int oi = linkId.IndexOf("!") + 1;
+                    linkId = linkId.Substring(oi);
+                    linkId = linkId.Substring(0, linkId.IndexOf("!"));
                     d.Add(new Thumb
                     {
                         id = files.id,
@@ -463,7 +463,7 @@ namespace SkyManager
                         src = GetIcon(files.name + (files.type == "photo" ? ".jpeg" : "")),
                         size = fsize,
                         type = files.type,
-                        link = thumbnail + HttpUtility.UrlEncode("/" + parent + files.name)
+                        link = linkId + HttpUtility.UrlEncode("/" + parent + files.name)
                     });
                 }
             }
@@ -471,9 +471,9 @@ namespace SkyManager
             // Clear the busy flag before loading, so the control's next ItemsLoading can request
             // the following page.
             int index = lastIndex;
-            _Connectting = false;
+            _requesting = false;
 
-            var action = Dispatcher.BeginInvoke(() =>
+            Dispatcher.BeginInvoke(() =>
                 {
                     currentSource.LoadItems(index, d);
                     setProgress(false, null);
@@ -542,7 +542,7 @@ namespace SkyManager
                 {
                     // Cancel any page still marked busy; its reply will not match the new
                     // folderId.
-                    _Connectting = false;
+                    _requesting = false;
                     setProgress(true, null);
                     if (backLevels == null)
                     {
@@ -558,7 +558,7 @@ namespace SkyManager
                     folderName = titleText.Text = tile.name;
                     folderId = tile.id;
 
-                    breadcrumbText.Text = "location: " + tMenu().Replace("/", " > ");
+                    breadcrumbText.Text = "location: " + folderPath().Replace("/", " > ");
 
                     navigationIcon.Visibility = Visibility.Visible;
 
@@ -604,7 +604,7 @@ namespace SkyManager
 
         private void showMessage(string msg)
         {
-            MessageBoxResult result = MessageBox.Show(msg);
+            MessageBox.Show(msg);
         }
 
         private void PhoneApplicationPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
@@ -619,7 +619,7 @@ namespace SkyManager
             {
                 if (mode == 1)
                 {
-                    deleteThumb(false, true);
+                    setPickMode(false, true);
                     e.Cancel = true;
                     return;
                 }
@@ -637,7 +637,7 @@ namespace SkyManager
             // the back icon.
             int c = backLevels == null ? 0 : backLevels.Count;
             // At the top of the shared listing, Back leaves the shared view instead of the page.
-            if (_moving && c == 0)
+            if (_shared && c == 0)
             {
                 mnShared_Click(null, null);
                 return true;
@@ -645,7 +645,7 @@ namespace SkyManager
             if (c > 0)
             {
                 lastIndex = 0;
-                _Connectting = false;
+                _requesting = false;
                 currentSource = backLevels.Pop();
                 folderId = backParentIDs.Pop();
                 folderName = titleText.Text = backLevelNames.Pop();
@@ -655,7 +655,7 @@ namespace SkyManager
                     breadcrumbText.Text = "";
                 }
                 else
-                    breadcrumbText.Text = "location: " + tMenu().Replace("/", " > ");
+                    breadcrumbText.Text = "location: " + folderPath().Replace("/", " > ");
                 //reset the photo set (clear and add the current folder set)
                 setStat(currentSource.Count);
                 photoList.ItemsSource = currentSource;
@@ -677,7 +677,7 @@ namespace SkyManager
                 // Set when the user left for the editor, since the parent may have changed there.
                 if (App.refreshParent)
                 {
-                    _Connectting = true;
+                    _requesting = true;
                     agent.App.SD.getFolders(folderId, 0, pageSize);
                     App.refreshParent = false;
                 }
@@ -700,7 +700,7 @@ namespace SkyManager
             }
         }
 
-        private string tMenu()
+        private string folderPath()
         {
             string menu = "";
             if (backLevelNames != null)
@@ -711,7 +711,7 @@ namespace SkyManager
                     // The enumeration goes top of stack first, so prepending gives root-to-leaf
                     // order. For example, the pushes "SkyManager", "A", "B" give "A/B/", with the
                     // root name left out.
-                    if (step.Current.ToString() != "SkyManager")
+                    if (step.Current != "SkyManager")
                     {
                         menu = step.Current + "/" + menu;
                     }
@@ -721,20 +721,20 @@ namespace SkyManager
         }
 
         /// <summary>
-        /// val true enters folder-pick mode; refresh picks moving (mode 1) or saving (mode 2). val
+        /// val true enters folder-pick mode; moving picks moving (mode 1) or saving (mode 2). val
         /// false leaves the mode and clears the checks.
         /// </summary>
-        private void deleteThumb(bool val, bool refresh)
+        private void setPickMode(bool val, bool moving)
         {
             if (val)
             {
                 titleText.Text = "select folder";
-                actionHintText.Text = refresh ? "Move items" : "Save files to folder";
-                primaryActionButton.Content = refresh ? "Move here" : "Save here";
+                actionHintText.Text = moving ? "Move items" : "Save files to folder";
+                primaryActionButton.Content = moving ? "Move here" : "Save here";
                 breadcrumbText.Text = "";
                 // Math.Max(1, ...) covers a move started from the context menu, where nothing is
                 // checked.
-                selectionCountText.Text = refresh ? string.Format("{0} item(s) to move", Math.Max(1, photoList.CheckedItems.Count)) : "Browse to the folder where further files should be saved.";
+                selectionCountText.Text = moving ? string.Format("{0} item(s) to move", Math.Max(1, photoList.CheckedItems.Count)) : "Browse to the folder where further files should be saved.";
                 modeStoryboard.AutoReverse = false;
                 modeStoryboard.Begin();
             }
@@ -749,7 +749,7 @@ namespace SkyManager
 
             // The bottom margin keeps the list clear of the action panel while it is shown.
             photoList.Margin = new Thickness(20, 100, 0, val ? 200 : 0);
-            mode = val ? (refresh ? 1 : 2) : 0;
+            mode = val ? (moving ? 1 : 2) : 0;
             // Both app bars are hidden in pick mode. The other one is only restored if it exists.
             ApplicationBar.IsVisible = smaller.IsVisible = !val;
             if (old != null)
@@ -768,11 +768,11 @@ namespace SkyManager
             }
             else
             {
-                deleteThumb(false, true);
+                setPickMode(false, true);
                 setProgress(true, "Moving folder");
                 // With nothing checked, move the long-pressed item.
                 if (marked == null || marked.Length == 0)
-                    marked = new string[] { delItem.id };
+                    marked = new string[] { pressedItem.id };
                 agent.App.SD.move(marked, folderId);
             }
         }
@@ -814,7 +814,7 @@ namespace SkyManager
         {
             App.currentSDfolderId = folderId;
             App.currentSDfolder = folderName;
-            bool navigate = NavigationService.Navigate(new Uri("/uploads.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri("/uploads.xaml", UriKind.Relative));
         }
 
         #region "photo upload"
@@ -828,14 +828,14 @@ namespace SkyManager
         /// This overload handles the removed event. The UI work goes through the Dispatcher because
         /// the event can arrive off the UI thread.
         /// </summary>
-        private void deleteThumb(bool refresh)
+        private void onRemoved(bool ok)
         {
             Dispatcher.BeginInvoke(() =>
                 {
-                    MessageBoxResult result = MessageBox.Show("deleted!...");
+                    MessageBox.Show("deleted!...");
                     btnRefresh(null, null);
                     setProgress(false, null);
-                    if (refresh)
+                    if (ok)
                         pickReward();
                 }
             );
@@ -846,7 +846,7 @@ namespace SkyManager
         {
             setProgress(true, null);
 
-            _Connectting = false;
+            _requesting = false;
             lastIndex = 0;
             // After an error a full reconnect is needed; a plain refresh cannot recover.
             if (error)
@@ -855,18 +855,18 @@ namespace SkyManager
                 return;
             }
             // The shared listing is reloaded with its own path.
-            if (_moving)
+            if (_shared)
             {
-                download();
+                downloadShared();
                 return;
             }
-            agent.App.SD.gotRoot += delete_refreshedFolder;
+            agent.App.SD.gotRoot += refreshedFolder;
             agent.App.SD.getRoot(folderId);
         }
 
-        private void delete_refreshedFolder(string aid, int tot)
+        private void refreshedFolder(string aid, int tot)
         {
-            agent.App.SD.gotRoot -= delete_refreshedFolder;
+            agent.App.SD.gotRoot -= refreshedFolder;
             if (!string.IsNullOrEmpty(aid))
             {
                 lastIndex = 0;
@@ -884,7 +884,7 @@ namespace SkyManager
         private void btnMove(object sender, EventArgs e)
         {
             primaryActionButton.IsEnabled = false;
-            deleteThumb(true, true);
+            setPickMode(true, true);
             // Keep the checked ids before leaving check mode, because leaving it can clear the
             // checks.
             marked = photoList.CheckedItems.Select(i => (i as Thumb).id).ToArray();
@@ -914,7 +914,7 @@ namespace SkyManager
                     old = ApplicationBar;
                     // The smaller bar is filled once and reused.
                     smaller.Buttons.Add(Resources["deleteMenu"] as ApplicationBarIconButton);
-                    var qw = smaller.Buttons.Add(Resources["moveMenu"] as ApplicationBarIconButton);
+                    smaller.Buttons.Add(Resources["moveMenu"] as ApplicationBarIconButton);
                 }
 
                 (smaller.Buttons[0] as ApplicationBarIconButton).IsEnabled = false;
@@ -936,8 +936,8 @@ namespace SkyManager
         private void list_ItemCheckedStateChanged(object sender, ItemCheckedStateChangedEventArgs e)
         {
             bool state = photoList.CheckedItems.Count > 0;
-            (smaller.Buttons[0] as ApplicationBarIconButton).IsEnabled = !_moving && state;
-            (smaller.Buttons[1] as ApplicationBarIconButton).IsEnabled = !_moving && state;
+            (smaller.Buttons[0] as ApplicationBarIconButton).IsEnabled = !_shared && state;
+            (smaller.Buttons[1] as ApplicationBarIconButton).IsEnabled = !_shared && state;
         }
 
         #endregion
@@ -953,7 +953,7 @@ namespace SkyManager
             {
                 agent.App.SD.connected -= download;
                 agent.App.SD.gotFolders -= received;
-                agent.App.SD.removed -= deleteThumb;
+                agent.App.SD.removed -= onRemoved;
                 agent.App.SD.moved -= onMoved;
                 // Returning from the photo viewer refreshes the parent folder.
                 if (e.Uri.ToString().Contains("/photo.xaml"))
@@ -969,7 +969,7 @@ namespace SkyManager
                 if (agent.App.SD == null) agent.App.SD = new Live_BG.SkyDrive();
                 agent.App.SD.connected += download;
                 agent.App.SD.gotFolders += received;
-                agent.App.SD.removed += deleteThumb;
+                agent.App.SD.removed += onRemoved;
                 agent.App.SD.moved += onMoved;
 
                 if (App.refreshParent)
@@ -1022,11 +1022,11 @@ namespace SkyManager
 
         void menu_ItemTapped(object sender, ContextMenuItemSelectedEventArgs e)
         {
-            delItem = contextMenu.FocusedElement.DataContext as Thumb;
+            pressedItem = contextMenu.FocusedElement.DataContext as Thumb;
             switch (e.SelectedItem.ToString())
             {
                 case "delete":
-                    marked = new string[] { delItem.id };
+                    marked = new string[] { pressedItem.id };
                     if (MessageBox.Show(string.Format("Delete {0} selected item(s)?", marked.Length), "Are you sure?", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                     {
                         setProgress(true, "Please wait for completion");
@@ -1034,18 +1034,18 @@ namespace SkyManager
                     }
                     break;
                 case "move":
-                    marked = new string[] { delItem.id };
+                    marked = new string[] { pressedItem.id };
                     primaryActionButton.IsEnabled = false;
-                    deleteThumb(true, true);
+                    setPickMode(true, true);
                     break;
                 case "open":
-                    if (delItem.type == null)
-                        NavigationService.Navigate(new Uri("/photo.xaml?id=" + delItem.id + "&path=" + folderId, UriKind.Relative));
+                    if (pressedItem.type == null)
+                        NavigationService.Navigate(new Uri("/photo.xaml?id=" + pressedItem.id + "&path=" + folderId, UriKind.Relative));
                     else
-                        pin_tap(delItem);
+                        pin_tap(pressedItem);
                     break;
                 case "pin to start":
-                    pinItem(delItem);
+                    pinItem(pressedItem);
                     break;
             }
         }
@@ -1059,7 +1059,7 @@ namespace SkyManager
         {            
             folderNameBox.Text = "";        // clear the textbox
             createFolderPanel.Visibility = Visibility.Visible;       // reveal the panel
-            bool result = folderNameBox.Focus(); // focus the textbox for text input
+            folderNameBox.Focus(); // focus the textbox for text input
 
         }
         #endregion
@@ -1071,13 +1071,13 @@ namespace SkyManager
 
         private void mnSettings_Click(object sender, EventArgs e)
         {
-            bool navigate = NavigationService.Navigate(new Uri("/settings.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri("/settings.xaml", UriKind.Relative));
         }
 
         #region photo upload code
         private void mnUpload_Click(object sender, EventArgs e)
         {
-            bool navigate = NavigationService.Navigate(new Uri("/photolocal.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri("/photolocal.xaml", UriKind.Relative));
         }
 
         private void btnNewFold_Tap(object sender, System.Windows.Input.GestureEventArgs e)
@@ -1112,11 +1112,11 @@ namespace SkyManager
                             // About half the time, when dlStat is 2, go to the other page.
                             if (DateTime.Now.Second > 30 && App.dlStat == 2)
                             {
-                                bool result2 = NavigationService.Navigate(new Uri("/Ad.xaml", UriKind.Relative));
+                                NavigationService.Navigate(new Uri("/Ad.xaml", UriKind.Relative));
                             }
                             else
                             {
-                                bool result3 = NavigationService.Navigate(new Uri("/Trial.xaml", UriKind.Relative));
+                                NavigationService.Navigate(new Uri("/Trial.xaml", UriKind.Relative));
                             }
 
                         }
@@ -1142,9 +1142,9 @@ namespace SkyManager
 
             MemoryStream save = new MemoryStream();
             image.SaveJpeg(save, image.PixelWidth, image.PixelHeight, 0, 90);
-            long lengtho = save.Seek(0, System.IO.SeekOrigin.Begin);
+            save.Seek(0, System.IO.SeekOrigin.Begin);
             Byte[] buffer = new Byte[save.Length];
-            int read = save.Read(buffer, 0, buffer.Length);
+            save.Read(buffer, 0, buffer.Length);
 
             #endregion
 
@@ -1191,12 +1191,12 @@ namespace SkyManager
 
         void request_TransferProgressChanged(object sender, BackgroundTransferEventArgs e)
         {
-            MessageBoxResult result = MessageBox.Show(e.Request.BytesSent.ToString());
+            MessageBox.Show(e.Request.BytesSent.ToString());
         }
 
         void request_TransferStatusChanged(object sender, BackgroundTransferEventArgs e)
         {
-            MessageBoxResult result = MessageBox.Show(e.Request.StatusCode.ToString());
+            MessageBox.Show(e.Request.StatusCode.ToString());
         }
 
         /// <summary>
@@ -1220,7 +1220,7 @@ namespace SkyManager
                     var fileBytes = new List<byte>();
 
                     string header = string.Empty;
-                    long pos = file.Seek(0, System.IO.SeekOrigin.Begin);
+                    file.Seek(0, System.IO.SeekOrigin.Begin);
                     int l= 0;
                     while (true)
                     {
@@ -1267,11 +1267,11 @@ namespace SkyManager
         {
             this.titleText.Text = this.folderName = "SkyManager";
 
-            if (_moving)
+            if (_shared)
             {
                 // Leaving the shared view returns to the last folder of the user's own drive and
                 // clears the level stacks.
-                agent.App.SD.shared = _moving = false;
+                agent.App.SD.shared = _shared = false;
                 folderId = lastParentID;
                 lastIndex = 0;
                 download(true);
@@ -1306,28 +1306,28 @@ namespace SkyManager
                     {
                         agent.App.settings.setSetting(Property.sharedDevice, "true");
                         agent.App.SD.accessToken = accToken;
-                        download();
+                        downloadShared();
                     }
                 };
 
                 sd.ConnectNewScope();
                 return;
             }
-            download();
+            downloadShared();
         }
 
-        private void download()
+        private void downloadShared()
         {
             breadcrumbText.Text = "";
             titleText.Text = folderName = "This Device: SKY";
             setProgress(true, "retrieving shared devices");
             // A null folderId asks for the shared device listing.
             folderId = null;
-            agent.App.SD.shared = _moving = true;
+            agent.App.SD.shared = _shared = true;
 
             photoList.ItemLoadingTemplate = null;
 
-            _Connectting = true;
+            _requesting = true;
             // The listing's size is not known, so 200 virtual slots are used.
             currentSource = new VirtualizingDataCollection(200, pageSize);
             currentSource.ItemsLoading += OnSessions_ItemsLoading;
@@ -1343,38 +1343,38 @@ namespace SkyManager
             ApplicationBarMenuItem b = ApplicationBar.MenuItems[2] as ApplicationBarMenuItem;
             if (!b.Text.StartsWith("• ")) b.Text = "• " + b.Text;
 
-            (ApplicationBar.Buttons[0] as ApplicationBarIconButton).IsEnabled = !_moving;
-            (ApplicationBar.MenuItems[0] as ApplicationBarMenuItem).IsEnabled = !_moving;
+            (ApplicationBar.Buttons[0] as ApplicationBarIconButton).IsEnabled = !_shared;
+            (ApplicationBar.MenuItems[0] as ApplicationBarMenuItem).IsEnabled = !_shared;
         }
 
         #region convert tile into image
-        private void pinItem(Thumb aid)
+        private void pinItem(Thumb item)
         {
             setProgress(true, "Pinning Live Tile...");
-            if (aid.type == null)
+            if (item.type == null)
             {
 
-                PinToStart p = new PinToStart(aid);
+                PinToStart p = new PinToStart(item);
                 p.name = "SkyPhoto";
                 // The pinned photo swaps PreviewThumbnail for Thumbnail in its URL, which uses a
                 // different image than the one in the grid.
-                p.urls = new string[] { aid.src.ToString().Replace("PreviewThumbnail", "Thumbnail") };
+                p.urls = new string[] { item.src.ToString().Replace("PreviewThumbnail", "Thumbnail") };
                 p.Build();
             }
             else
-                if (aid.type == "album" || aid.type == "folder")
+                if (item.type == "album" || item.type == "folder")
                 {
                     // Swap the handlers so the thumbnail reply goes to pinReady and not to the
                     // list. pinReady puts received back after it runs once.
                     agent.App.SD.gotFolders -= received;
                     agent.App.SD.gotFolders += pinReady;
-                    agent.App.SD.getThumbs(aid.id, 8);
+                    agent.App.SD.getThumbs(item.id, 8);
                 }
                 else
                 {
-                    PinToStart p = new PinToStart(aid);
-                    p.name = aid.name;
-                    p.urls = new string[] { GetIcon(aid.name + (aid.type == "photo" ? ".jpeg" : "")).ToString() };
+                    PinToStart p = new PinToStart(item);
+                    p.name = item.name;
+                    p.urls = new string[] { GetIcon(item.name + (item.type == "photo" ? ".jpeg" : "")).ToString() };
                     p.Build();
                 }
         }
@@ -1394,10 +1394,10 @@ namespace SkyManager
             string[] urls = new string[idCount];
             for (int idx = 0; idx < idCount; idx++)
                 urls[idx] = f.data[idx].picture;
-            // delItem is the item long-pressed in the context menu. Folder pins only come from
+            // pressedItem is the item long-pressed in the context menu. Folder pins only come from
             // there, so the tile is named after it.
-            PinToStart p = new PinToStart(delItem);
-            p.name = delItem.name;
+            PinToStart p = new PinToStart(pressedItem);
+            p.name = pressedItem.name;
             p.urls = urls;
             p.Build();
 
@@ -1444,11 +1444,11 @@ namespace SkyManager
                 {
                     if (_urlsProcessed == _urlsCount)
                     {
-                        IsolatedStorageFile badges = IsolatedStorageFile.GetUserStoreForApplication();
+                        IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
                         // Live tile backgrounds must be under Shared/ShellContent in isolated
                         // storage. The file is named after the item, so two items with the same
                         // name share one image file.
-                        IsolatedStorageFileStream writeFile = badges.CreateFile("Shared/ShellContent/" + _item.name + ".jpg");
+                        IsolatedStorageFileStream writeFile = store.CreateFile("Shared/ShellContent/" + _item.name + ".jpg");
                         _tileImage.SaveJpeg(writeFile, 173, 173, 0, 90);
                         writeFile.Close();
                         // Clearing ok sends the finished bitmap on to tile creation below. A
