@@ -192,7 +192,7 @@ namespace SkyManager.Tests
             Click(editor.ApplicationBar, 0);
             Assert.Equal(2, editor.ApplicationBar.Buttons.Count);
             // The whole picture: the cropper starts a tenth inside each of its edges.
-            var crop = Phone.Field<cropper>(editor, "simbacrop");
+            var crop = Phone.Field<cropper>(editor, "cropBox");
             var r = crop.CropRect;
             crop.CropRect = new Rect(r.X - r.Width / 8, r.Y - r.Height / 8, r.Width * 1.25, r.Height * 1.25);
             Click(editor.ApplicationBar, 0);
@@ -201,7 +201,7 @@ namespace SkyManager.Tests
             // Zoomed twice and panned to the lower right, the same on-screen rectangle crops that quarter.
             original = image.Source;
             Click(editor.ApplicationBar, 0);
-            crop = Phone.Field<cropper>(editor, "simbacrop");
+            crop = Phone.Field<cropper>(editor, "cropBox");
             crop.CropRect = new Rect(r.X - r.Width / 8, r.Y - r.Height / 8, r.Width * 1.25, r.Height * 1.25);
             var pan = (System.Windows.Media.CompositeTransform)image.Image.RenderTransform;
             pan.ScaleX = pan.ScaleY = 2;

@@ -30,7 +30,7 @@ namespace SkyManager
         string album;
 
 
-        cropper simbacrop;
+        cropper cropBox;
         int app_state = 0;
 
         double offsetX;
@@ -47,9 +47,9 @@ namespace SkyManager
             
             
             
-            int askthat2Index = this.ApplicationBar.Buttons.Add(Resources["crop"] as ApplicationBarIconButton);
+            this.ApplicationBar.Buttons.Add(Resources["crop"] as ApplicationBarIconButton);
 
-            int saveIndex = this.ApplicationBar.Buttons.Add(Resources["save"] as ApplicationBarIconButton);
+            this.ApplicationBar.Buttons.Add(Resources["save"] as ApplicationBarIconButton);
             
         }
 
@@ -88,7 +88,7 @@ namespace SkyManager
                         photoViewer.Source = new BitmapImage(a.full);
                     }
                     name = App.PHOTOS.First(b => b.id == id).name;
-                    album = this.NavigationContext.QueryString["album"].ToString();
+                    album = this.NavigationContext.QueryString["album"];
                 }
         }
 
@@ -113,7 +113,6 @@ namespace SkyManager
 
 
                 var image = ElementTreeHelper.FindVisualDescendant<Image>(photoViewer, null);
-                var transform = image.RenderTransform;
 
                
 
@@ -124,30 +123,30 @@ namespace SkyManager
 
                 // A new cropper is made on each entry and removed on exit, so crop settings such
                 // as LockAspect start fresh every time.
-                simbacrop = new cropper();
-                simbacrop.Width = cropHostGrid.ActualWidth;
-                simbacrop.Height = cropHostGrid.ActualHeight;
+                cropBox = new cropper();
+                cropBox.Width = cropHostGrid.ActualWidth;
+                cropBox.Height = cropHostGrid.ActualHeight;
 
 
                 // The cropper spans the whole host grid but is calibrated to the image's on-screen
                 // rectangle.
-                simbacrop.calibrate(offsetX, offsetY, image.ActualWidth,  image.ActualHeight);
-                cropHostGrid.Children.Add(simbacrop);
+                cropBox.calibrate(offsetX, offsetY, image.ActualWidth,  image.ActualHeight);
+                cropHostGrid.Children.Add(cropBox);
 
-                int appcrop_acceptIndex = this.ApplicationBar.Buttons.Add(Resources["accept"] as ApplicationBarIconButton);
-                int appcrop_cancelIndex = this.ApplicationBar.Buttons.Add(Resources["cancel"] as ApplicationBarIconButton);
+                this.ApplicationBar.Buttons.Add(Resources["accept"] as ApplicationBarIconButton);
+                this.ApplicationBar.Buttons.Add(Resources["cancel"] as ApplicationBarIconButton);
                 (this.ApplicationBar.Buttons[1] as ApplicationBarIconButton).IconUri = new Uri(@"Images/appbar.unpinned.rest.png", UriKind.Relative);
             }
             else
             {
                 app_state = 0;
 
-                cropHostGrid.Children.Remove(simbacrop);
+                cropHostGrid.Children.Remove(cropBox);
 
               
 
-                int askthat2Index = this.ApplicationBar.Buttons.Add(Resources["crop"] as ApplicationBarIconButton);
-                int application_saveIndex = this.ApplicationBar.Buttons.Add(Resources["save"] as ApplicationBarIconButton);
+                this.ApplicationBar.Buttons.Add(Resources["crop"] as ApplicationBarIconButton);
+                this.ApplicationBar.Buttons.Add(Resources["save"] as ApplicationBarIconButton);
             }
         }
 
@@ -191,7 +190,7 @@ namespace SkyManager
         {
             // The second button (save) stays disabled after queuing until a crop completes and
             // enables it again.
-            int lol = agent.App.uploadManager.addFile(new WriteableBitmap(photoViewer.Source as BitmapSource), name, album, "", "100", "", true);
+            agent.App.uploadManager.addFile(new WriteableBitmap(photoViewer.Source as BitmapSource), name, album, "", "100", "", true);
             (ApplicationBar.Buttons[1] as ApplicationBarIconButton).IsEnabled = false ;
 
 
@@ -245,8 +244,8 @@ namespace SkyManager
 
         private void btnProp_Click(object sender, EventArgs e)
         {
-            simbacrop.LockAspect = !simbacrop.LockAspect;
-            (this.ApplicationBar.Buttons[1] as ApplicationBarIconButton).IconUri = new Uri(@"Images/appbar.unpinned.rest" + (simbacrop.LockAspect ? ".resized" : "" ) + ".png", UriKind.Relative);    
+            cropBox.LockAspect = !cropBox.LockAspect;
+            (this.ApplicationBar.Buttons[1] as ApplicationBarIconButton).IconUri = new Uri(@"Images/appbar.unpinned.rest" + (cropBox.LockAspect ? ".resized" : "" ) + ".png", UriKind.Relative);    
         }
 
         
@@ -263,18 +262,18 @@ namespace SkyManager
                         // Screen pixels per source pixel: the image's layout width over its pixel
                         // width, times the pan-and-zoom scale. For example, 480 wide showing 1920
                         // pixels at ScaleX 2 gives 0.5.
-                        double l = (image.ActualWidth / (photoViewer.Source as BitmapSource).PixelWidth) * tr.ScaleX;
+                        double scale = (image.ActualWidth / (photoViewer.Source as BitmapSource).PixelWidth) * tr.ScaleX;
 
 
                         // The crop rectangle is in host-grid coordinates. The image offset and the
                         // pan translation, both on screen, are removed, and the result is divided
                         // by the scale to get source pixels.
-                        double x = (simbacrop.CropRect.Left - offsetX - tr.TranslateX) / l;
-                        double y = (simbacrop.CropRect.Top - offsetY - tr.TranslateY) / l;
+                        double x = (cropBox.CropRect.Left - offsetX - tr.TranslateX) / scale;
+                        double y = (cropBox.CropRect.Top - offsetY - tr.TranslateY) / scale;
 
 
-                        double width = simbacrop.CropRect.Width / l;
-                        double height = simbacrop.CropRect.Height / l;
+                        double width = cropBox.CropRect.Width / scale;
+                        double height = cropBox.CropRect.Height / scale;
 
 
                         WriteableBitmap editorimage = new WriteableBitmap(photoViewer.Source as BitmapSource);
@@ -286,13 +285,13 @@ namespace SkyManager
                          // so that SetSource reads it from the start.
                          editorimage.SaveJpeg(stream, (int)width, (int)height, 0, 90);  
                          stream.Seek(0, SeekOrigin.Begin);
-                         BitmapImage andozei = new BitmapImage();
-                         andozei.SetSource(stream);
+                         BitmapImage cropped = new BitmapImage();
+                         cropped.SetSource(stream);
 
 
                         
 
-                        photoViewer.Source = andozei;
+                        photoViewer.Source = cropped;
                         // The new bitmap is the cropped region, so the zoom and pan are reset to
                         // show it at its base size and place.
                         tr.ScaleX = 1;
