@@ -90,7 +90,7 @@ namespace SkyManager
 					// decoded picture.
 					if (_image == null || !_image.IsAlive)
 					{
-					    ThreadPool.QueueUserWorkItem(new WaitCallback(OnPropertyChanged));
+					    ThreadPool.QueueUserWorkItem(new WaitCallback(LoadImage));
 					    return new BitmapImage();
 					}
 					if (_image.IsAlive)
@@ -117,13 +117,13 @@ namespace SkyManager
 					{
 						ThreadPool.QueueUserWorkItem(delegate(object p)
 							{
-								int queued = agent.App.uploadManager.addFile(_picture.GetImage(), _picture.Name, App.currentSDfolderId, "", App.currentSDfolder, "", _picture.Width, _picture.Height);
+								agent.App.uploadManager.addFile(_picture.GetImage(), _picture.Name, App.currentSDfolderId, "", App.currentSDfolder, "", _picture.Width, _picture.Height);
 							}
 						);
 					}
 					else
 					{
-						int status = agent.App.uploadManager.removeFile(_picture.Name);
+						agent.App.uploadManager.removeFile(_picture.Name);
 						_isLocal = false;
 					}
 				}
@@ -157,7 +157,7 @@ namespace SkyManager
 			/// Runs on a pool thread but does all bitmap work through the dispatcher, because
 			/// BitmapImage can only be created and filled on the UI thread.
 			/// </summary>
-			void OnPropertyChanged(object p)
+			void LoadImage(object p)
 			{
 				Deployment.Current.Dispatcher.BeginInvoke(delegate()
 				{
@@ -167,13 +167,13 @@ namespace SkyManager
 					// where a cropped version may live, instead of from the media library.
 					if (_isLocal)
 					{
-						using (IsolatedStorageFile SD = IsolatedStorageFile.GetUserStoreForApplication())
+						using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
 						{
 							try
 							{
 								// A missing or undecodable stored copy leaves the empty bitmap
 								// in place rather than failing the dispatcher callback.
-								using (IsolatedStorageFileStream src = SD.OpenFile(agent.uploadManager.FOLDER + _picture.Name, FileMode.Open, FileAccess.Read))
+								using (IsolatedStorageFileStream src = store.OpenFile(agent.uploadManager.FOLDER + _picture.Name, FileMode.Open, FileAccess.Read))
 									bi.SetSource(src);
 							}
 							catch {}
@@ -189,7 +189,7 @@ namespace SkyManager
 				});
 			}
         }
-        List<ImageWrapper> pip; string id;
+        List<ImageWrapper> pictures; string id;
         bool selManualFolder;
         int bState;
         cropper cr;
@@ -216,13 +216,13 @@ namespace SkyManager
 		    {
 		        // A FileId in the query string means the page was opened for one photo from
 		        // outside the app; its absence means album browsing.
-		        bool isfound = NavigationContext.QueryString.TryGetValue("FileId", out id);
+		        NavigationContext.QueryString.TryGetValue("FileId", out id);
 		        if (id != null)
 		        {
                     Picture picture = _library.GetPictureFromToken(id);
 					ImageWrapper startup = new ImageWrapper(picture, false, false);
-                    pip = new List<ImageWrapper>(1);
-                    pip.Add(startup);
+                    pictures = new List<ImageWrapper>(1);
+                    pictures.Add(startup);
 		            slideView.Visibility = Visibility.Visible;
 					Dispatcher.BeginInvoke(new Action(Bind));
 					actionGrid.Visibility = Visibility.Collapsed;
@@ -236,8 +236,8 @@ namespace SkyManager
                     folderButton.Content = "в папку: " + App.currentSDfolder;
                     SetSelectMode(true);
                     statusText.Visibility = Visibility.Collapsed;
-                    int q = ApplicationBar.Buttons.Add(Resources["buttonCropTR"] as ApplicationBarIconButton);
-                    int w = ApplicationBar.Buttons.Add(Resources["buttonAcceptTR"] as ApplicationBarIconButton);
+                    ApplicationBar.Buttons.Add(Resources["buttonCropTR"] as ApplicationBarIconButton);
+                    ApplicationBar.Buttons.Add(Resources["buttonAcceptTR"] as ApplicationBarIconButton);
 		        }
 		        else
 		        {
@@ -258,9 +258,9 @@ namespace SkyManager
 			SetSelectMode(false); //Скрываем панель выбора фотографий
             // The album is reloaded only when nothing is loaded yet or when leaving single photo
             // mode; returning from the slide view reuses the existing list and its selections.
-            if (pip == null || bState == 0)  //Список выбранных фотографий пуст
+            if (pictures == null || bState == 0)  //Список выбранных фотографий пуст
             {
-                pip = new List<ImageWrapper>();
+                pictures = new List<ImageWrapper>();
 				string preferedAlbum = agent.App.settings.getSetting("camFolder", "Camera Roll"); //ищем название альбома
 				PictureAlbum PhoneCameraAlbum = _library.RootPictureAlbum.Albums.FirstOrDefault(album => album.Name == preferedAlbum);
 				if (PhoneCameraAlbum == null)
@@ -276,9 +276,9 @@ namespace SkyManager
 						int state = agent.App.uploadManager.fileStatus(picture.Name);
 						// fileStatus 0 means queued and starts checked; 1 hides the check box; any
 						// value above -1 marks the photo as having a local copy.
-						pip.Add(new ImageWrapper(picture, state == 0, state > -1) {checkVis=state == 1 ? "Collapsed":"Visible"});
+						pictures.Add(new ImageWrapper(picture, state == 0, state > -1) {checkVis=state == 1 ? "Collapsed":"Visible"});
 					}
-					DateTime dtMin = PhoneCameraAlbum.Pictures.Min<Picture, DateTime>(p => p.Date), dtMax = PhoneCameraAlbum.Pictures.Max<Picture, DateTime>(p => p.Date);
+					DateTime dtMin = PhoneCameraAlbum.Pictures.Min(p => p.Date), dtMax = PhoneCameraAlbum.Pictures.Max(p => p.Date);
 					List<string> oPickerItemsSource = new List<string>();
 					// Picker entries step one month at a time from the earliest date, keeping the
 					// day of the first photo, and stop before the latest date. For dates 15.01 and
@@ -294,12 +294,12 @@ namespace SkyManager
                     groupJumpList.GroupDescriptors.Clear();
                     groupJumpList.GroupDescriptors.Add(groupDescriptor);
 
-					groupJumpList.ItemsSource = pip;
+					groupJumpList.ItemsSource = pictures;
 				}
 				else
 				{
 					groupJumpList.EmptyContent = "Папка с альбомами пуста или отсутствует. Пока для загрузки можно использовать форму, которая открывается нажатием кнопки Диспетчер закачек.";
-					MessageBoxResult m = MessageBox.Show("Невозможно найти ни одного альбома. Возможно этот телефон не поддерживает загрузку фотографий или вы не разрешили SkyManger'у доступ к файлам or phone camera roll is empty.");
+					MessageBox.Show("Невозможно найти ни одного альбома. Возможно этот телефон не поддерживает загрузку фотографий или вы не разрешили SkyManger'у доступ к файлам or phone camera roll is empty.");
 				}
 				statusText.Text = "загружается: " + agent.App.uploadManager.count + " (" + Math.Round((agent.App.uploadManager.bytes / 1048576.0), 2) + "Mb)"; //Показываем в интрефейсе сколько фоток в очереди на закачку
             }
@@ -324,8 +324,8 @@ namespace SkyManager
             {
                 ApplicationBar.Buttons.Add(Resources["buttonCloseTR"] as ApplicationBarIconButton);
             }
-            int w = ApplicationBar.Buttons.Add(Resources["buttonCropTR"] as ApplicationBarIconButton);
-            int q = ApplicationBar.Buttons.Add(Resources["buttonAcceptTR"] as ApplicationBarIconButton);
+            ApplicationBar.Buttons.Add(Resources["buttonCropTR"] as ApplicationBarIconButton);
+            ApplicationBar.Buttons.Add(Resources["buttonAcceptTR"] as ApplicationBarIconButton);
         }
 		void OnJumpList_GroupPickerItemTap(object sender, GroupPickerItemTapEventArgs e)
 		{
@@ -371,7 +371,7 @@ namespace SkyManager
                 actionGrid.Visibility = Visibility.Visible;
             }
         }
-        private void btnFacebook_Click(object sender, EventArgs e)
+        private void btnFolder_Click(object sender, EventArgs e)
         {
             ApplicationBar.Mode = ApplicationBarMode.Default;
             ApplicationBar.IsMenuEnabled = false;
@@ -448,18 +448,18 @@ namespace SkyManager
         }
         private void mnBulk_Click(object sender, EventArgs e)
         {
-			bool bRemoved = mainGrid.Children.Remove(bulkText);
+			mainGrid.Children.Remove(bulkText);
             cropPanel.Visibility = Visibility.Visible;
             Fill(true); //Показать панель загрузки фотографий
         }
         private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
-			bool bRet = ThreadPool.QueueUserWorkItem(new WaitCallback(bulkTask));
+			ThreadPool.QueueUserWorkItem(new WaitCallback(bulkTask));
         }
         private void mnUplCenter_Click(object sender, EventArgs e)
         {
             // Clearing the list makes the album load again when this page is shown next.
-            pip = null;
+            pictures = null;
 			NavigationService.Navigate(new Uri("/uploads.xaml", UriKind.Relative));
         }
         void process()
@@ -469,14 +469,14 @@ namespace SkyManager
             if (jpeg == null)
             {
                 ImageWrapper pi = slideView.SelectedItem as ImageWrapper;
-                agent.App.uploadManager.addFile(pi.STREAM, pip[0].name, App.currentSDfolderId, "", App.currentSDfolder, "", pi.Width, pi.Height);
+                agent.App.uploadManager.addFile(pi.STREAM, pictures[0].name, App.currentSDfolderId, "", App.currentSDfolder, "", pi.Width, pi.Height);
             }
             else
             {
                 // The crop stream was already read to build the preview, so it is rewound before
                 // decoding again.
                 jpeg.Seek(0, SeekOrigin.Begin);
-                int queued = agent.App.uploadManager.addFile(Microsoft.Phone.PictureDecoder.DecodeJpeg(jpeg), pip[0].name, App.currentSDfolderId, "", App.currentSDfolder, "", false);
+                agent.App.uploadManager.addFile(Microsoft.Phone.PictureDecoder.DecodeJpeg(jpeg), pictures[0].name, App.currentSDfolderId, "", App.currentSDfolder, "", false);
             }
         }
         private void btnUploadNow_Click(object sender, EventArgs e)
@@ -486,7 +486,7 @@ namespace SkyManager
                 (ApplicationBar.Buttons[0] as ApplicationBarIconButton).IsEnabled = false;
                 process();
             }
-			pip = null;
+			pictures = null;
 			NavigationService.Navigate(new Uri("/uploads.xaml?autostart=1", UriKind.Relative));
         }
         private void btnSelFolder_Click(object sender, RoutedEventArgs e)
@@ -543,9 +543,9 @@ namespace SkyManager
             else
             {
                 mainGrid.Children.Remove(cr);
-                int q = ApplicationBar.Buttons.Add(Resources["buttonCloseTR"] as ApplicationBarIconButton);
-                int w = ApplicationBar.Buttons.Add(Resources["buttonCropTR"] as ApplicationBarIconButton);
-                int z = ApplicationBar.Buttons.Add(Resources["buttonAcceptTR"] as ApplicationBarIconButton);
+                ApplicationBar.Buttons.Add(Resources["buttonCloseTR"] as ApplicationBarIconButton);
+                ApplicationBar.Buttons.Add(Resources["buttonCropTR"] as ApplicationBarIconButton);
+                ApplicationBar.Buttons.Add(Resources["buttonAcceptTR"] as ApplicationBarIconButton);
                 if (bState == 0)
                 {
                     folderPanel.Visibility = Visibility.Visible;
@@ -579,7 +579,7 @@ namespace SkyManager
             Cropping(false);
             // The crop is run by a queued dispatcher call after Cropping(false) and the busy panel
             // update have been applied.
-            bool ret = ThreadPool.QueueUserWorkItem(new WaitCallback(abortCrop));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(startCrop));
         }
         private void chkQueue_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
@@ -607,7 +607,7 @@ namespace SkyManager
         }
 		void Bind()
 		{
-			slideView.ItemsSource = pip;
+			slideView.ItemsSource = pictures;
 		}
 		void bulkTask(object context)
 		{
@@ -620,11 +620,11 @@ namespace SkyManager
 		{
 			statusText.Text = "загружается: " + agent.App.uploadManager.count + " (" + Math.Round((agent.App.uploadManager.bytes / 1048576.0), 2) + "Mb)";
 		}
-		void abortCrop(object p)
+		void startCrop(object p)
 		{
-			Dispatcher.BeginInvoke(new Action(dCrop));
+			Dispatcher.BeginInvoke(new Action(cropImage));
         }
-        void dCrop()
+        void cropImage()
         {
             PanAndZoomImage scv = slideView.SelectedItemContainer.FindVisualDescendant<PanAndZoomImage>();
             Image piCur = scv.FindVisualDescendant<Image>();
