@@ -27,8 +27,8 @@ namespace SkyManager
          {
              InitializeComponent();
 	     this.SlideView.ItemsSource=App.PHOTOS;
-        agent.App.SD.gotFolders+=new SkyDrive._gotFolders(SD_gotFolders);
-        agent.App.SD.removed += new SkyDrive._result(SD_removed);
+        agent.App.SD.gotFolders += SD_gotFolders;
+        agent.App.SD.removed += SD_removed;
 
 
         }
@@ -96,8 +96,8 @@ namespace SkyManager
             // them when it is left for good.
             if (e.NavigationMode == NavigationMode.Back)
             {
-                agent.App.SD.gotFolders -= new SkyDrive._gotFolders(SD_gotFolders);
-                agent.App.SD.removed -= new SkyDrive._result(SD_removed);
+                agent.App.SD.gotFolders -= SD_gotFolders;
+                agent.App.SD.removed -= SD_removed;
             }
             base.OnNavigatedFrom(e);
         }
@@ -150,8 +150,7 @@ namespace SkyManager
 		{
 		this.OverlayPanel.Visibility=System.Windows.Visibility.Collapsed;
 		this.ApplicationBar.IsMenuEnabled=true;
-		ApplicationBarIconButton i = this.ApplicationBar.Buttons[1] as ApplicationBarIconButton;
-		i.IsEnabled=true;
+		(this.ApplicationBar.Buttons[1] as ApplicationBarIconButton).IsEnabled=true;
   		 e.Cancel = true;    
 		}
 
@@ -195,7 +194,7 @@ namespace SkyManager
                             newImage = newImage.Resize((int)(newImage.PixelWidth * scale), (int)(newImage.PixelHeight * scale), WriteableBitmapExtensions.Interpolation.Bilinear);
 
                         }
-                        if (isf.FileExists("/Shared/ShellContent/tempimg.jpg") == true)
+                        if (isf.FileExists("/Shared/ShellContent/tempimg.jpg"))
                             isf.DeleteFile("/Shared/ShellContent/tempimg.jpg");
 
 
@@ -222,7 +221,7 @@ namespace SkyManager
 
 
         }
-        private void mnDownload2_Click(object sender, EventArgs e)
+        private void mnDownloadFull_Click(object sender, EventArgs e)
         {
 
             DownLoadImage(false);
