@@ -66,8 +66,8 @@ namespace SkyManager
                 if(size.X!=ss.PixelWidth)
                     ss = ss.Resize((int)size.X, (int)size.Y,WriteableBitmapExtensions.Interpolation.Bilinear);
                 MemoryStream sm = new MemoryStream();
-                // The image is encoded only to measure the size of the resized JPEG; quality -1
-                // and the stream is then discarded.
+                // The image is encoded only to measure the size of the resized JPEG; the stream is
+                // then discarded.
                 ss.SaveJpeg(sm, (int)size.X, (int)size.Y, 0, 90);
                 ResizedImage.Source = ss;
                 ResizedSizeText.Text = Math.Round(sm.Length / (1024 * 1024 * 1.0), 2).ToString("0.00") + "MB";
@@ -96,21 +96,21 @@ namespace SkyManager
             return new Point(wt, h * wt / w);
         }
 
-       void doubtle(){
+       void toggleZoom(){
             // One flag drives both images, so double-tapping either one zooms or unzooms both
             // together.
             enlarge = !enlarge;
-            SourceImage.Stretch = enlarge==true?Stretch.None:Stretch.UniformToFill;
+            SourceImage.Stretch = enlarge?Stretch.None:Stretch.UniformToFill;
             ResizedImage.Stretch = enlarge ? Stretch.None : Stretch.UniformToFill;
         }
         private void img_DoubleTap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            doubtle();
+            toggleZoom();
         }
 
         private void img2_DoubleTap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            doubtle();
+            toggleZoom();
         }
 
 
