@@ -29,7 +29,7 @@ namespace SkyManager
             // The image comes from the "rendered" app resource; if it is missing or not a
             // WriteableBitmap the cast yields null and the image stays empty.
             AdImage.Source = Application.Current.Resources["rendered"] as WriteableBitmap;
-            AdImage.MouseLeftButtonDown += (o, e) => share();
+            AdImage.MouseLeftButtonDown += (o, e) => openStore();
             this.Loaded += new RoutedEventHandler(Ad_Loaded);
         }
 
@@ -47,7 +47,7 @@ namespace SkyManager
             NavigationService.GoBack();
         }
 
-        void share()
+        void openStore()
         {
             MarketplaceDetailTask store = new MarketplaceDetailTask();
             store.ContentIdentifier = App.adUri;
@@ -57,7 +57,7 @@ namespace SkyManager
 
         private void install_Click(object sender, RoutedEventArgs e)
         {
-            share();
+            openStore();
         }
 
         [System.Diagnostics.DebuggerNonUserCode]

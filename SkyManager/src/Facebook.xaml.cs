@@ -22,12 +22,12 @@ namespace SkyManager
         const String ProductID = "YOUR_APP_ID";
 
         const String NextPage = "http://localhost/";
-        const String OAuthScreen = "user_photos,publish_stream"; 
+        const String OAuthScope = "user_photos,publish_stream"; 
 
 
 
         string dlgURL = "https://graph.facebook.com/oauth/authorize?client_id=" + ProductID +
-                        "&redirect_uri=" + System.Net.HttpUtility.UrlEncode(NextPage) + "&scope=" + OAuthScreen;
+                        "&redirect_uri=" + System.Net.HttpUtility.UrlEncode(NextPage) + "&scope=" + OAuthScope;
 
 
         string retURL = "https://graph.facebook.com/oauth/access_token?client_id=" + ProductID +
@@ -36,10 +36,10 @@ namespace SkyManager
         public Facebook()
         {
             InitializeComponent();
-            Loaded += new RoutedEventHandler(google_Loaded);
+            Loaded += new RoutedEventHandler(Facebook_Loaded);
         }
 
-        void google_Loaded(object sender, RoutedEventArgs e)
+        void Facebook_Loaded(object sender, RoutedEventArgs e)
         {
 
 

@@ -99,9 +99,9 @@ namespace SkyManager
 
             // Only whether a "share" query key is present matters; its value is ignored, and with
             // it the page opens the share sheet once and skips loading the updates browser.
-            string _free;
-            bool gotFree = this.NavigationContext.QueryString.TryGetValue("share", out _free);
-            if (_free != null)
+            string share;
+            this.NavigationContext.QueryString.TryGetValue("share", out share);
+            if (share != null)
             {
                 this.NavigationContext.QueryString.Remove("share");
                 this.share_Click(null, null);
@@ -202,20 +202,20 @@ namespace SkyManager
             share.Message = "This app made managing your SkyDrive easier than ever! Camera uploads, file management and more for just $0.99!";
             share.Show();
 
-            ThreadPool.QueueUserWorkItem(hideShare);
+            ThreadPool.QueueUserWorkItem(showThanks);
         }
 
         /// <summary>
         /// Runs on a pool thread; the sleep happens off the UI thread and the overlay change is
         /// marshalled back through the dispatcher.
         /// </summary>
-        void hideShare(object _)
+        void showThanks(object _)
         {
             Thread.Sleep(1000);
-            Dispatcher.BeginInvoke(hideShare);
+            Dispatcher.BeginInvoke(showThanks);
         }
 
-        void hideShare()
+        void showThanks()
         {
             OverlayGrid.Visibility = Visibility.Visible;
         }
