@@ -84,12 +84,12 @@ namespace SkyManager
                 foreach (string val in f.Result)
                 {
                     string[] values = val.Split(',');
-                    app id = new app();
-                    id.id = values[1];
-                    id.name = values[0];
-		id.path="/ToastPrompt.xaml?txt="+id.id+"&sn="+values[2];
-                    id.img = new Uri("https://apps.example/" + values[2] + "?r=", UriKind.Absolute);
-                    queryResult.Add(id);
+                    app item = new app();
+                    item.id = values[1];
+                    item.name = values[0];
+		item.path="/ToastPrompt.xaml?txt="+item.id+"&sn="+values[2];
+                    item.img = new Uri("https://apps.example/" + values[2] + "?r=", UriKind.Absolute);
+                    queryResult.Add(item);
                 }
 		
 		App.others = queryResult[0].path;

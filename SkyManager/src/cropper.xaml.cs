@@ -153,7 +153,7 @@ namespace SkyManager
                 ShadeBottom.Points[3] = new Point(0, base.Height);
             }
 
-            ratio = (double)width / (double)height;
+            ratio = width / height;
         }
 
         //reset the area

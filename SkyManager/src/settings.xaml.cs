@@ -78,7 +78,7 @@ namespace SkyManager
         {
             if (WidthPicker.Value == 2048)
             {
-                MessageBoxResult result = MessageBox.Show("This will limit both photo quality and size");
+                MessageBox.Show("This will limit both photo quality and size");
             }
         }
 

@@ -57,7 +57,7 @@ namespace SkyManager
                     {
                         toggleUpload(true);
                         NavigationContext.QueryString.Clear();
-                        JournalEntry removedEntry = NavigationService.RemoveBackEntry();
+                        NavigationService.RemoveBackEntry();
                     }
 
 
@@ -98,7 +98,7 @@ namespace SkyManager
                 // retries after they press OK.
                 if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
                 {
-                    MessageBoxResult msresult = MessageBox.Show("There's no internet connection. Connect to the internet and then press OK to start upload", "No connection", MessageBoxButton.OK);
+                    MessageBox.Show("There's no internet connection. Connect to the internet and then press OK to start upload", "No connection", MessageBoxButton.OK);
                     return;
                 }
                 
@@ -229,7 +229,7 @@ namespace SkyManager
                     if (pendingInfoText.Text.Length == 0)
                     {
                         
-                            ThreadPool.QueueUserWorkItem(reload_profile);
+                            ThreadPool.QueueUserWorkItem(loadAlbumStats);
                         
                     }
                 }
@@ -238,7 +238,7 @@ namespace SkyManager
        
 
 
-        private void reload_profile(Object stateInfo)
+        private void loadAlbumStats(Object stateInfo)
         {
             Dispatcher.BeginInvoke(() =>
             {
