@@ -70,7 +70,7 @@ namespace SkyManager
             }
 
 	    SkyManager.ws.appSoapClient appcli = new SkyManager.ws.appSoapClient();
-            appcli.getotherAsync(8,false);
+            appcli.getotherAsync(LicenseManager.appID,false);
 
  List<app> queryResult = new System.Collections.Generic.List<app>();
 

@@ -57,7 +57,7 @@ namespace SkyManager
             // The handler is attached after the call starts; this relies on the completion being
             // raised later through the dispatcher.
             var service = new appSoapClient();
-            service.getotherAsync(8, false);
+            service.getotherAsync(LicenseManager.appID, false);
             service.getotherCompleted += delegate(object sender, getotherCompletedEventArgs e)
             {
                 // Any failure, including a service error rethrown by e.Result or a row with fewer

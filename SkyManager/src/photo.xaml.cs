@@ -40,7 +40,7 @@ namespace SkyManager
         
         App.photo f = App.PHOTOS.First(o => o.id == itemid);
             this.SlideView.SelectedItem = f;
-            if (agent.App.uploadManager.fileStatus( f.name) == 0)
+            if (agent.App.uploadManager.fileStatus( f.name) == agent.uploadManager.FILESTATUS.SAVED)
             {
                 this.StatusGrid.Visibility = Visibility.Visible;
             }
@@ -64,7 +64,7 @@ namespace SkyManager
             if (f != null)
             {
                 itemid = f.id;
-                this.StatusGrid.Visibility =  agent.App.uploadManager.fileStatus(f.name) == 0 ? Visibility.Visible : Visibility.Collapsed;
+                this.StatusGrid.Visibility =  agent.App.uploadManager.fileStatus(f.name) == agent.uploadManager.FILESTATUS.SAVED ? Visibility.Visible : Visibility.Collapsed;
             }
          }
 

@@ -276,7 +276,7 @@ namespace SkyManager
 						int state = agent.App.uploadManager.fileStatus(picture.Name);
 						// fileStatus 0 means queued and starts checked; 1 hides the check box; any
 						// value above -1 marks the photo as having a local copy.
-						pictures.Add(new ImageWrapper(picture, state == 0, state > -1) {checkVis=state == 1 ? "Collapsed":"Visible"});
+						pictures.Add(new ImageWrapper(picture, state == agent.uploadManager.FILESTATUS.SAVED, state > agent.uploadManager.FILESTATUS.UNKNOWN) {checkVis=state == agent.uploadManager.FILESTATUS.UPLOADED ? "Collapsed":"Visible"});
 					}
 					DateTime dtMin = PhoneCameraAlbum.Pictures.Min(p => p.Date), dtMax = PhoneCameraAlbum.Pictures.Max(p => p.Date);
 					List<string> oPickerItemsSource = new List<string>();
@@ -359,7 +359,7 @@ namespace SkyManager
                 return;
             int piStatus = agent.App.uploadManager.fileStatus(piNow.name);
             // Status 1 shows the overlay and hides the queue controls for that photo.
-            if (piStatus == 1)
+            if (piStatus == agent.uploadManager.FILESTATUS.UPLOADED)
             {
                 overlayGrid.Visibility = Visibility.Visible;
                 actionGrid.Visibility = Visibility.Collapsed;
@@ -367,7 +367,7 @@ namespace SkyManager
             else
             {
                 overlayGrid.Visibility = Visibility.Collapsed;
-                uploadCheckBox.IsChecked = (piStatus == 0);
+                uploadCheckBox.IsChecked = (piStatus == agent.uploadManager.FILESTATUS.SAVED);
                 actionGrid.Visibility = Visibility.Visible;
             }
         }
