@@ -14,8 +14,8 @@ namespace SkyManager
         private const int zoom_limit = 120;
 
         private TranslateTransform c1_translate, c2_translate, c3_translate, c4_translate;
-        private double previousX = 0;
-        private double previousY = 0;
+        private double cropLeft = 0;
+        private double cropTop = 0;
 
         bool bProp;
 
@@ -50,8 +50,8 @@ namespace SkyManager
 
             width = base.Width;
             height = base.Height;
-            previousX = 0;
-            previousY = 0;
+            cropLeft = 0;
+            cropTop = 0;
 
             //set the corner radius
             HandleTopLeft.RadiusX = HandleTopLeft.RadiusY = polygon ? 32 : 0;
@@ -73,16 +73,16 @@ namespace SkyManager
             //to the initial x, y, w, h.
             delta = initialX + initialW*0.1;
                 width -= delta;
-                previousX += delta;
-                previousY += initialY + initialH * 0.1;
+                cropLeft += delta;
+                cropTop += initialY + initialH * 0.1;
                 height -= initialY + initialH * 0.1;
 
                 c1_translate.X += delta;
-                c1_translate.Y += previousY;
+                c1_translate.Y += cropTop;
 
-                c2_translate.Y = previousY;
+                c2_translate.Y = cropTop;
 
-                c3_translate.X = previousX;
+                c3_translate.X = cropLeft;
 
                 delta = initialX + initialW * 0.9 - base.Width;
                 width += delta;
@@ -117,38 +117,38 @@ namespace SkyManager
                 }
             }
 
-            CropHole.Points[0] = new Point(0, previousY);
-            CropHole.Points[1] = new Point(previousX, previousY);
-            CropHole.Points[2] = new Point(previousX, previousY + height);
-            CropHole.Points[3] = new Point(0, previousY + height);
+            CropHole.Points[0] = new Point(0, cropTop);
+            CropHole.Points[1] = new Point(cropLeft, cropTop);
+            CropHole.Points[2] = new Point(cropLeft, cropTop + height);
+            CropHole.Points[3] = new Point(0, cropTop + height);
 
-            ShadeRight.Points[0] = new Point(width + previousX, previousY);
-            ShadeRight.Points[1] = new Point(base.Width, previousY);
-            ShadeRight.Points[2] = new Point(base.Width, previousY + height);
-            ShadeRight.Points[3] = new Point(width + previousX, previousY + height);
+            ShadeRight.Points[0] = new Point(width + cropLeft, cropTop);
+            ShadeRight.Points[1] = new Point(base.Width, cropTop);
+            ShadeRight.Points[2] = new Point(base.Width, cropTop + height);
+            ShadeRight.Points[3] = new Point(width + cropLeft, cropTop + height);
 
             ShadeTop.Points[0] = new Point(0, 0);
             ShadeTop.Points[1] = new Point(base.Width, 0);
-            ShadeTop.Points[2] = new Point(base.Width, previousY);
-            ShadeBottom.Points[0] = new Point(0, previousY + height);
+            ShadeTop.Points[2] = new Point(base.Width, cropTop);
+            ShadeBottom.Points[0] = new Point(0, cropTop + height);
 
             if (polygon)
             {
-                ShadeTop.Points[3] = new Point(previousX + width, previousY);
-                ShadeTop.Points[4] = new Point(previousX, previousY);
-                ShadeTop.Points[5] = new Point(0, previousY);
+                ShadeTop.Points[3] = new Point(cropLeft + width, cropTop);
+                ShadeTop.Points[4] = new Point(cropLeft, cropTop);
+                ShadeTop.Points[5] = new Point(0, cropTop);
 
-                ShadeBottom.Points[1] = new Point(previousX, previousY + height);
-                ShadeBottom.Points[2] = new Point(previousX + width, previousY + height);
-                ShadeBottom.Points[3] = new Point(base.Width, previousY + height);
+                ShadeBottom.Points[1] = new Point(cropLeft, cropTop + height);
+                ShadeBottom.Points[2] = new Point(cropLeft + width, cropTop + height);
+                ShadeBottom.Points[3] = new Point(base.Width, cropTop + height);
                 ShadeBottom.Points[4] = new Point(base.Width, base.Height);
                 ShadeBottom.Points[5] = new Point(0, base.Height);
             }
             else
             {
-                ShadeTop.Points[3] = new Point(0, previousY);
+                ShadeTop.Points[3] = new Point(0, cropTop);
 
-                ShadeBottom.Points[1] = new Point(base.Width, previousY + height);
+                ShadeBottom.Points[1] = new Point(base.Width, cropTop + height);
                 ShadeBottom.Points[2] = new Point(base.Width, base.Height);
                 ShadeBottom.Points[3] = new Point(0, base.Height);
             }
@@ -187,7 +187,7 @@ namespace SkyManager
 
             //change the cropping area
             width += -deltaX;
-            previousX += deltaX;
+            cropLeft += deltaX;
             height += deltaY;
 
             if (width <= zoom_limit || height <= zoom_limit)
@@ -203,20 +203,20 @@ namespace SkyManager
 
             if (!polygon)
             {
-                c1_translate.X = previousX;
+                c1_translate.X = cropLeft;
                 c4_translate.Y += deltaY;
 
                 //change the shadow area
-                ShadeBottom.Points[0] = new Point(0, previousY + height);
-                ShadeBottom.Points[1] = new Point(base.Width, previousY + height);
+                ShadeBottom.Points[0] = new Point(0, cropTop + height);
+                ShadeBottom.Points[1] = new Point(base.Width, cropTop + height);
 
-                ShadeRight.Points[2] = new Point(base.Width, previousY + height);
-                ShadeRight.Points[3] = new Point(width + previousX, previousY + height);
+                ShadeRight.Points[2] = new Point(base.Width, cropTop + height);
+                ShadeRight.Points[3] = new Point(width + cropLeft, cropTop + height);
 
-                CropHole.Points[2] = new Point(previousX, previousY + height);
-                CropHole.Points[3] = new Point(0, previousY + height);
+                CropHole.Points[2] = new Point(cropLeft, cropTop + height);
+                CropHole.Points[3] = new Point(0, cropTop + height);
 
-                CropHole.Points[1] = new Point(previousX, previousY);
+                CropHole.Points[1] = new Point(cropLeft, cropTop);
             }
             else
             {
@@ -260,16 +260,16 @@ namespace SkyManager
                 c3_translate.Y += deltaY;
 
                 //change the shadow area
-                CropHole.Points[2] = new Point(previousX, previousY + height);
-                CropHole.Points[3] = new Point(0, previousY + height);
+                CropHole.Points[2] = new Point(cropLeft, cropTop + height);
+                CropHole.Points[3] = new Point(0, cropTop + height);
 
-                ShadeRight.Points[0] = new Point(width + previousX, previousY);
+                ShadeRight.Points[0] = new Point(width + cropLeft, cropTop);
 
-                ShadeBottom.Points[0] = new Point(0, previousY + height);
-                ShadeBottom.Points[1] = new Point(base.Width, previousY + height);
+                ShadeBottom.Points[0] = new Point(0, cropTop + height);
+                ShadeBottom.Points[1] = new Point(base.Width, cropTop + height);
 
-                ShadeRight.Points[2] = new Point(base.Width, previousY + height);
-                ShadeRight.Points[3] = new Point(width + previousX, previousY + height);
+                ShadeRight.Points[2] = new Point(base.Width, cropTop + height);
+                ShadeRight.Points[3] = new Point(width + cropLeft, cropTop + height);
             }
             else
             {
@@ -293,8 +293,8 @@ namespace SkyManager
 
             //change the cropping area
             width -= deltaX;
-            previousX += deltaX;
-            previousY += deltaY;
+            cropLeft += deltaX;
+            cropTop += deltaY;
             height -= deltaY;
 
             if (width <= zoom_limit || height <= zoom_limit)
@@ -310,21 +310,21 @@ namespace SkyManager
 
             if (!polygon)
             {
-                c2_translate.Y = previousY;
+                c2_translate.Y = cropTop;
 
-                c3_translate.X = previousX;
+                c3_translate.X = cropLeft;
 
-                CropHole.Points[0] = new Point(0, previousY);
-                CropHole.Points[1] = new Point(previousX, previousY);
+                CropHole.Points[0] = new Point(0, cropTop);
+                CropHole.Points[1] = new Point(cropLeft, cropTop);
 
-                CropHole.Points[2] = new Point(previousX, previousY + height);
-                CropHole.Points[3] = new Point(0, previousY + height);
+                CropHole.Points[2] = new Point(cropLeft, cropTop + height);
+                CropHole.Points[3] = new Point(0, cropTop + height);
 
-                ShadeRight.Points[0] = new Point(width + previousX, previousY);
-                ShadeRight.Points[1] = new Point(base.Width, previousY);
+                ShadeRight.Points[0] = new Point(width + cropLeft, cropTop);
+                ShadeRight.Points[1] = new Point(base.Width, cropTop);
 
-                ShadeTop.Points[2] = new Point(base.Width, previousY);
-                ShadeTop.Points[3] = new Point(0, previousY);
+                ShadeTop.Points[2] = new Point(base.Width, cropTop);
+                ShadeTop.Points[3] = new Point(0, cropTop);
             }
             else
             {
@@ -348,7 +348,7 @@ namespace SkyManager
 
             //change the cropping area
             width += deltaX;
-            previousY += deltaY;
+            cropTop += deltaY;
             height += -deltaY;
 
             if (width <= zoom_limit || height <= zoom_limit)
@@ -364,20 +364,20 @@ namespace SkyManager
 
             if (!polygon)
             {
-                c1_translate.Y = previousY;
+                c1_translate.Y = cropTop;
 
                 c4_translate.X += deltaX;
-                ShadeRight.Points[0] = new Point(width + previousX, previousY);
-                ShadeRight.Points[1] = new Point(base.Width, previousY);
+                ShadeRight.Points[0] = new Point(width + cropLeft, cropTop);
+                ShadeRight.Points[1] = new Point(base.Width, cropTop);
 
-                ShadeRight.Points[2] = new Point(base.Width, previousY + height);
-                ShadeRight.Points[3] = new Point(width + previousX, previousY + height);
+                ShadeRight.Points[2] = new Point(base.Width, cropTop + height);
+                ShadeRight.Points[3] = new Point(width + cropLeft, cropTop + height);
 
-                CropHole.Points[0] = new Point(0, previousY);
-                CropHole.Points[1] = new Point(previousX, previousY);
+                CropHole.Points[0] = new Point(0, cropTop);
+                CropHole.Points[1] = new Point(cropLeft, cropTop);
 
-                ShadeTop.Points[3] = new Point(0, previousY);
-                ShadeTop.Points[2] = new Point(base.Width, previousY);
+                ShadeTop.Points[3] = new Point(0, cropTop);
+                ShadeTop.Points[2] = new Point(base.Width, cropTop);
             }
             else
             {
@@ -392,13 +392,13 @@ namespace SkyManager
         {
             get
             {
-                return new Rect(previousX, previousY, width, height);
+                return new Rect(cropLeft, cropTop, width, height);
             }
 
             set
             {
-                this.previousY = value.Top;
-                this.previousX = value.Left;
+                this.cropTop = value.Top;
+                this.cropLeft = value.Left;
                 this.width = value.Width;
                 this.height = value.Height;
             }
