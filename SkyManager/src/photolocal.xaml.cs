@@ -274,8 +274,8 @@ namespace SkyManager
 					foreach(Picture picture in PhoneCameraAlbum.Pictures)
 					{
 						int state = agent.App.uploadManager.fileStatus(picture.Name);
-						// fileStatus 0 means queued and starts checked; 1 hides the check box; any
-						// value above -1 marks the photo as having a local copy.
+						// A SAVED (queued) photo starts checked; an UPLOADED one hides the check box;
+						// any state but UNKNOWN marks the photo as having a local copy.
 						pictures.Add(new ImageWrapper(picture, state == agent.uploadManager.FILESTATUS.SAVED, state > agent.uploadManager.FILESTATUS.UNKNOWN) {checkVis=state == agent.uploadManager.FILESTATUS.UPLOADED ? "Collapsed":"Visible"});
 					}
 					DateTime dtMin = PhoneCameraAlbum.Pictures.Min(p => p.Date), dtMax = PhoneCameraAlbum.Pictures.Max(p => p.Date);
@@ -358,7 +358,7 @@ namespace SkyManager
             if (piNow == null)
                 return;
             int piStatus = agent.App.uploadManager.fileStatus(piNow.name);
-            // Status 1 shows the overlay and hides the queue controls for that photo.
+            // An uploaded photo shows the overlay and hides the queue controls.
             if (piStatus == agent.uploadManager.FILESTATUS.UPLOADED)
             {
                 overlayGrid.Visibility = Visibility.Visible;
