@@ -23,6 +23,7 @@ namespace SkyManager.Tests
                     if (store.DirectoryExists(dir == "" ? "." : dir))
                         foreach (var f in store.GetFileNames(dir + "*")) store.DeleteFile(dir + f);
             }
+            Host.Start();
             IsolatedStorageSettings.Reload();
             Microsoft.Phone.Marketplace.LicenseInformation.trial = true;
             MessageBox.NextAnswers.Clear();
